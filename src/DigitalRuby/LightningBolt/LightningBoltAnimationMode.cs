@@ -1,0 +1,13 @@
+namespace DigitalRuby.LightningBolt
+{
+	/// <summary>
+	/// How the lightning bolt animates over time.
+	/// </summary>
+	public enum LightningBoltAnimationMode
+	{
+		None,
+		Random,
+		Loop,
+		PingPong
+	}
+}
