@@ -158,8 +158,8 @@ public class GameManager : NetworkBehaviour
     {
         Debug.Log("player joined");
         player.GetComponent<Health>().lives = lives;
-        player.GetComponent<Health>().CallRpcSetLives(lives);
-        CallRpcSetupGame(gamemode, player, map, teams, scoreToWin, startGun, speed, acc, usingAmmo, gunMode, inProgress);
+        player.GetComponent<Health>().RpcSetLives(lives);
+        RpcSetupGame(gamemode, player, map, teams, scoreToWin, startGun, speed, acc, usingAmmo, gunMode, inProgress);
 
         foreach (GameObject x in GameObject.FindGameObjectsWithTag("Player"))
         {
@@ -445,7 +445,7 @@ public class GameManager : NetworkBehaviour
 
             if (isLocalPlayer && !isServer)
             {
-                CallCmdGetInProgress();
+                CmdGetInProgress();
             }
         }
     }
@@ -461,8 +461,8 @@ public class GameManager : NetworkBehaviour
                 // Check if players won
                 if (type == "Kill")
                 {
-                    CallRpcAddPoints(source, 100);
-                    CallRpcAddKill(source);
+                    RpcAddPoints(source, 100);
+                    RpcAddKill(source);
 
                     StartCoroutine(DelayedScoreCheck(true, source));
 
@@ -471,12 +471,12 @@ public class GameManager : NetworkBehaviour
                         if (source.GetComponent<Health>().teamColor == "Blue")
                         {
                             blue++;
-                            if (blue >= scoreToWin) CallRpcWin(source, "Blue");
+                            if (blue >= scoreToWin) RpcWin(source, "Blue");
                         }
                         else
                         {
                             red++;
-                            if (red >= scoreToWin) CallRpcWin(source, "Red");
+                            if (red >= scoreToWin) RpcWin(source, "Red");
                         }
                     }
                 }
@@ -486,26 +486,26 @@ public class GameManager : NetworkBehaviour
             case ("King Of The Hill"):
                 if (type == "Kill")
                 {
-                    CallRpcAddKill(source);
+                    RpcAddKill(source);
                 }
                 if (type == "Solo")
                 {
-                    CallRpcAddPoints(source, 1);
+                    RpcAddPoints(source, 1);
                     StartCoroutine(DelayedScoreCheck(false, source));
                 }
                 if (type == "Contest")
                 {
-                    if (teams) CallRpcAddPoints(source, 1);
+                    if (teams) RpcAddPoints(source, 1);
                 }
                 if (type == "Blue")
                 {
                     blue++;
-                    if (blue >= scoreToWin) CallRpcWin(source, "Blue");
+                    if (blue >= scoreToWin) RpcWin(source, "Blue");
                 }
                 if (type == "Red")
                 {
                     red++;
-                    if (red >= scoreToWin) CallRpcWin(source, "Red");
+                    if (red >= scoreToWin) RpcWin(source, "Red");
                 }
                 break;
 
@@ -513,11 +513,11 @@ public class GameManager : NetworkBehaviour
             case ("Capture The Flag"):
                 if (type == "Kill")
                 {
-                    CallRpcAddKill(source);
+                    RpcAddKill(source);
                 }
                 if (type == "Capture")
                 {
-                    CallRpcAddPoints(source, 1);
+                    RpcAddPoints(source, 1);
                     StartCoroutine(DelayedScoreCheck(false, source));
 
                     if (teams)
@@ -525,12 +525,12 @@ public class GameManager : NetworkBehaviour
                         if (source.GetComponent<Health>().teamColor == "Blue")
                         {
                             blue++;
-                            if (blue >= scoreToWin) CallRpcWin(source, "Blue");
+                            if (blue >= scoreToWin) RpcWin(source, "Blue");
                         }
                         else
                         {
                             red++;
-                            if (red >= scoreToWin) CallRpcWin(source, "Red");
+                            if (red >= scoreToWin) RpcWin(source, "Red");
                         }
                     }
                 }
@@ -540,7 +540,7 @@ public class GameManager : NetworkBehaviour
             case ("Dodgeball"):
                 if (type == "Kill")
                 {
-                    CallRpcAddKill(source);
+                    RpcAddKill(source);
                 }
                 break;
 
@@ -551,32 +551,32 @@ public class GameManager : NetworkBehaviour
             case ("Infected"):
                 if (type == "Kill")
                 {
-                    CallRpcAddKill(source);
+                    RpcAddKill(source);
                 }
                 break;
 
             case ("Swarm"):
-                CallRpcAddKill(source);
+                RpcAddKill(source);
                 break;
 
             case ("Drone Ball"):
                 if (type == "Blue")
                 {
                     blue++;
-                    if (source.GetComponent<Health>().teamColor == "Blue") CallRpcAddPoints(source, 1);
-                    if (blue >= scoreToWin) CallRpcWin(gameObject, "Blue");
+                    if (source.GetComponent<Health>().teamColor == "Blue") RpcAddPoints(source, 1);
+                    if (blue >= scoreToWin) RpcWin(gameObject, "Blue");
                 }
                 else
                 {
                     red++;
-                    if (source.GetComponent<Health>().teamColor == "Red") CallRpcAddPoints(source, 1);
-                    if (red >= scoreToWin) CallRpcWin(source, "Red");
+                    if (source.GetComponent<Health>().teamColor == "Red") RpcAddPoints(source, 1);
+                    if (red >= scoreToWin) RpcWin(source, "Red");
                 }
                 break;
         }
 
         // Update the scoring here
-        if (teams && gamemode != "Swarm") CallRpcUpdateTeamScores(blue, red);
+        if (teams && gamemode != "Swarm") RpcUpdateTeamScores(blue, red);
     }
 
     [ClientRpc]
@@ -590,8 +590,8 @@ public class GameManager : NetworkBehaviour
     IEnumerator DelayedScoreCheck(bool checkKills, GameObject player)
     {
         yield return new WaitForSeconds(.75f);
-        if (checkKills) CallRpcCheckKills(player);
-        else CallRpcCheckScore(player);
+        if (checkKills) RpcCheckKills(player);
+        else RpcCheckScore(player);
     }
 
     [ClientRpc]
@@ -671,7 +671,7 @@ public class GameManager : NetworkBehaviour
     [Server]
     public void Win(GameObject player)
     {
-        CallRpcWin(player, "None");
+        RpcWin(player, "None");
     }
 
     [ClientRpc]
@@ -788,8 +788,8 @@ public class GameManager : NetworkBehaviour
                         x.GetComponent<Stats>().color = "Green";
                         x.GetComponent<Health>().lives = -1;
                         x.GetComponent<Stats>().UnDraw();
-                        x.GetComponent<Stats>().CallCmdSetStartGun("Spear Gun");
-                        x.GetComponent<Stats>().CallCmdEquipStartGun();
+                        x.GetComponent<Stats>().CmdSetStartGun("Spear Gun");
+                        x.GetComponent<Stats>().CmdEquipStartGun();
                         x.GetComponent<Stats>().Draw();
                     }
 
@@ -838,10 +838,10 @@ public class GameManager : NetworkBehaviour
         if (survivorsRemain)
         {
             red += 5;
-            if (red >= scoreToWin) CallRpcWin(gameObject, "Red");
+            if (red >= scoreToWin) RpcWin(gameObject, "Red");
             else StartCoroutine(SurvivalTimer());
         }
-        else CallRpcWin(gameObject, "Blue");
+        else RpcWin(gameObject, "Blue");
     }
 
     public void StartGame()
@@ -867,15 +867,15 @@ public class GameManager : NetworkBehaviour
                     NetworkServer.Spawn(x);
                     x.GetComponent<AIPlayer>().id = i;
 
-                    if (gamemode == "Infected") CallRpcChangeTeams(x, "Red");
+                    if (gamemode == "Infected") RpcChangeTeams(x, "Red");
                     else if (red > blue)
                     {
-                        CallRpcChangeTeams(x, "Blue");
+                        RpcChangeTeams(x, "Blue");
                         blue++;
                     }
                     else
                     {
-                        CallRpcChangeTeams(x, "Red");
+                        RpcChangeTeams(x, "Red");
                         red++;
                     }
                 }
@@ -904,7 +904,7 @@ public class GameManager : NetworkBehaviour
             {
                 GameObject[] allPlayers = GameObject.FindGameObjectsWithTag("Player");
                 int z = Random.Range(0, allPlayers.Length);
-                CallRpcChangeTeams(allPlayers[z], "Blue");
+                RpcChangeTeams(allPlayers[z], "Blue");
             }
 
 
@@ -916,7 +916,7 @@ public class GameManager : NetworkBehaviour
             }
 
             startGame.gameObject.SetActive(false);
-            CallRpcStartGame();
+            RpcStartGame();
         }
 
         if (isServer)
@@ -1034,14 +1034,14 @@ public class GameManager : NetworkBehaviour
                     red++;
                     if (red >= scoreToWin)
                     {
-                        CallRpcWin(gameObject, "Red");
-                        CallRpcSetInProgress(false);
+                        RpcWin(gameObject, "Red");
+                        RpcSetInProgress(false);
                     }
                 }
                 else
                 {
-                    CallRpcWin(gameObject, "Blue");
-                    CallRpcSetInProgress(false);
+                    RpcWin(gameObject, "Blue");
+                    RpcSetInProgress(false);
                 }
             }
 
@@ -1064,18 +1064,18 @@ public class GameManager : NetworkBehaviour
 
                     if (hasBlue && !hasRed)
                     {
-                        CallRpcWin(gameObject, "Blue");
-                        CallRpcSetInProgress(false);
+                        RpcWin(gameObject, "Blue");
+                        RpcSetInProgress(false);
                     }
                     else if (hasRed && !hasBlue)
                     {
-                        CallRpcWin(gameObject, "Red");
-                        CallRpcSetInProgress(false);
+                        RpcWin(gameObject, "Red");
+                        RpcSetInProgress(false);
                     }
                     else if (!hasRed && !hasBlue)
                     {
-                        CallRpcWin(gameObject, "Blue");
-                        CallRpcSetInProgress(false);
+                        RpcWin(gameObject, "Blue");
+                        RpcSetInProgress(false);
                     }
                 }
 
@@ -1100,7 +1100,7 @@ public class GameManager : NetworkBehaviour
 
                     if (!team)
                     {
-                        CallRpcSetInProgress(false);
+                        RpcSetInProgress(false);
                         StartCoroutine(BackToMenu(gameObject, null, "Blue"));
                     }
                 }
@@ -1125,8 +1125,8 @@ public class GameManager : NetworkBehaviour
 
                     if (teams)
                     {
-                        if (hasRed && !hasBlue) CallRpcWin(player, "Red");
-                        else if (!hasRed && hasBlue) CallRpcWin(player, "Blue");
+                        if (hasRed && !hasBlue) RpcWin(player, "Red");
+                        else if (!hasRed && hasBlue) RpcWin(player, "Blue");
                     }
                     else
                     {
@@ -1200,7 +1200,7 @@ public class GameManager : NetworkBehaviour
                         foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player"))
                         {
                             if (player.GetComponent<NetworkIdentity>().connectionToClient == conn)
-                                CallCmdActivateWingman(player);
+                                CmdActivateWingman(player);
                         }
                     }
                 }
@@ -1232,7 +1232,7 @@ public class GameManager : NetworkBehaviour
         if (inProgress)
         {
             Resurrect("Blue");
-            CallRpcUpdateWave(wave);
+            RpcUpdateWave(wave);
         }
     }
 
@@ -1388,7 +1388,7 @@ public class GameManager : NetworkBehaviour
     [Command]
     void CmdGetInProgress()
     {
-        CallRpcSetInProgress(inProgress);
+        RpcSetInProgress(inProgress);
     }
 
     public void HireWingman()
@@ -1424,7 +1424,7 @@ public class GameManager : NetworkBehaviour
 
             wingmanName.gameObject.SetActive(true);
             hire.SetActive(false);
-            CallCmdActivateWingman(player);
+            CmdActivateWingman(player);
         }
     }
 
@@ -1446,7 +1446,7 @@ public class GameManager : NetworkBehaviour
         else
             x.GetComponent<AIPlayer>().nameTag.text = "Wingman";
 
-        CallRpcChangeTeams(x, "Blue");
+        RpcChangeTeams(x, "Blue");
     }
 
     public void PermanentWingman()
@@ -1469,7 +1469,7 @@ public class GameManager : NetworkBehaviour
         {
             if (x.GetComponent<NetworkIdentity>().isLocalPlayer)
             {
-                CallCmdChangeWingmanName(x, wingmanName.text);
+                CmdChangeWingmanName(x, wingmanName.text);
             }
         }
     }
@@ -1483,7 +1483,7 @@ public class GameManager : NetworkBehaviour
             {
                 ai.GetComponent<AIPlayer>().nameTag.text = newName;
                 player.GetComponent<Combat>().wingmanName = newName;
-                CallRpcChangeWingmanName(ai, newName);
+                RpcChangeWingmanName(ai, newName);
             }
         }
     }
@@ -1496,7 +1496,7 @@ public class GameManager : NetworkBehaviour
 
     public void Replay()
     {
-        CallRpcReplay();
+        RpcReplay();
     }
 
     [ClientRpc]

@@ -65,21 +65,21 @@ public class PowerUp : NetworkBehaviour {
 			} else {
 				player.GetComponent<Turret>().ammo = player.GetComponent<Turret>().maxAmmo;
 			}
-			CallRpcPlaySound(player, "Sounds/Misc/EquipGun");
+			RpcPlaySound(player, "Sounds/Misc/EquipGun");
 		} else if (type == "Heal") {
-			player.GetComponent<Health>().CallRpcSetHealth(player.GetComponent<Health>().maxHealth);
-			CallRpcPlaySound(player, "Sounds/Misc/Repair");
+			player.GetComponent<Health>().RpcSetHealth(player.GetComponent<Health>().maxHealth);
+			RpcPlaySound(player, "Sounds/Misc/Repair");
 		} else if (type == "Double Damage") {
 			player.GetComponent<Health>().DamageBoost();
-			CallRpcPlaySound(player, "Sounds/Misc/PowerUp");
+			RpcPlaySound(player, "Sounds/Misc/PowerUp");
 		} else if (type == "Armor") {
 			player.GetComponent<Health>().ArmorBoost();
-			CallRpcPlaySound(player, "Sounds/Misc/PowerUp");
+			RpcPlaySound(player, "Sounds/Misc/PowerUp");
 		} else if (type == "Speed Boost") {
 			player.GetComponent<Health>().SpeedBoost();
-			CallRpcPlaySound(player, "Sounds/Misc/PowerUp");
+			RpcPlaySound(player, "Sounds/Misc/PowerUp");
 		} else if (type == "Max Health") {
-			CallRpcPlaySound(player, "Sounds/Misc/Upgrade");
+			RpcPlaySound(player, "Sounds/Misc/Upgrade");
 			// Permanent upgrades go to Stats for human players and to AIPlayer otherwise, using
 			// the type string as the upgrade key.
 			if (player.GetComponent<Stats>() != null) {
@@ -88,28 +88,28 @@ public class PowerUp : NetworkBehaviour {
 				player.GetComponent<AIPlayer>().Upgrade(type);
 			}
 		} else if (type == "Top Speed") {
-			CallRpcPlaySound(player, "Sounds/Misc/Upgrade");
+			RpcPlaySound(player, "Sounds/Misc/Upgrade");
 			if (player.GetComponent<Stats>() != null) {
 				player.GetComponent<Stats>().Upgrade(type);
 			} else {
 				player.GetComponent<AIPlayer>().Upgrade(type);
 			}
 		} else if (type == "Acceleration") {
-			CallRpcPlaySound(player, "Sounds/Misc/Upgrade");
+			RpcPlaySound(player, "Sounds/Misc/Upgrade");
 			if (player.GetComponent<Stats>() != null) {
 				player.GetComponent<Stats>().Upgrade(type);
 			} else {
 				player.GetComponent<AIPlayer>().Upgrade(type);
 			}
 		} else if (type == "Damage") {
-			CallRpcPlaySound(player, "Sounds/Misc/Upgrade");
+			RpcPlaySound(player, "Sounds/Misc/Upgrade");
 			if (player.GetComponent<Stats>() != null) {
 				player.GetComponent<Stats>().Upgrade(type);
 			} else {
 				player.GetComponent<AIPlayer>().Upgrade(type);
 			}
 		} else if (type == "Fire Rate") {
-			CallRpcPlaySound(player, "Sounds/Misc/Upgrade");
+			RpcPlaySound(player, "Sounds/Misc/Upgrade");
 			if (player.GetComponent<Stats>() != null) {
 				player.GetComponent<Stats>().Upgrade(type);
 			} else {
@@ -122,7 +122,7 @@ public class PowerUp : NetworkBehaviour {
 	}
 	[Server]
 	public void SetPowerUp(string type) {
-		CallRpcSetPowerUp(type);
+		RpcSetPowerUp(type);
 	}
 
 	[ClientRpc]
