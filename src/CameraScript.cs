@@ -26,9 +26,11 @@ public class CameraScript : MonoBehaviour {
 		if (player != null) {
 			camPos.position = player.position;
 		} else {
-			// If the player reference is lost, it is found again by the "Player" tag and followed
-			// from the next frame.
-			player = GameObject.FindGameObjectWithTag ("Player").transform;
+			// If the player reference is lost, it is found again by the "Player" tag, when one is
+			// left, and followed from the next frame.
+			GameObject found = GameObject.FindGameObjectWithTag ("Player");
+			if (found != null)
+				player = found.transform;
 		}
 	}
 }

@@ -137,11 +137,9 @@ public class MainMenu : MonoBehaviour {
 			if (lives < 0)
 				ChangeLives(-1);
 			else {
-				// Stepping up then down leaves a positive count unchanged but refreshes the label.
-				// For example, 3 becomes 4 then 3 again. Modes without a lives case leave the
-				// value untouched.
-				ChangeLives(1);
-				ChangeLives(-1);
+				// A step of 0 leaves a positive count unchanged, 100 included, but refreshes the
+				// label. Modes without a lives case leave the value untouched.
+				ChangeLives(0);
 			}
 			if (gamemode != "Swarm") {
 				// Same search as for the gamemode. The saved gunmode must be reachable through
@@ -438,6 +436,7 @@ public class MainMenu : MonoBehaviour {
 				startGun.text = "DBShaka";
 				topSp.text = "Top Speed : 0";
 				accel.text = "Acceleration : 5";
+				gunmode = "Start";
 				break;
 		}
 		// Runs for every mode so the score and lives labels match the values the case just set.

@@ -254,9 +254,9 @@ public class MissionManager : NetworkBehaviour {
 					
 	IEnumerator Hold () {
 		yield return new WaitForSeconds (1f);
-		// The zone object's name is parsed as the hold radius, so it must hold a number like "5";
-		// the player fails on the first tick spent outside it.
-		if (objectiveStarted  &&  Vector3.Distance (target.transform.position, transform.position) < float.Parse (target.name)) {
+		// The zone's trigger radius bounds the hold; the player fails on the first tick spent
+		// outside it.
+		if (objectiveStarted  &&  Vector3.Distance (target.transform.position, transform.position) < target.GetComponent<SphereCollider> ().radius) {
 			score++;
 			int rand = Random.Range (0, missionSpawns.Length);
 			SpawnThis (missionSpawns[rand], 5f, false);

@@ -83,8 +83,19 @@ namespace UnityEngine {
 			public float value;
 		}
 
+		// What is typed shows in its text component, as the engine's field draws it.
 		public class InputField : Behaviour {
-			public string text = "";
+			public Text textComponent;
+			string typed = "";
+
+			public string text {
+				get { return typed; }
+				set {
+					typed = value;
+					if (textComponent != null)
+						textComponent.text = value;
+				}
+			}
 		}
 
 		public class RawImage : Behaviour { }

@@ -156,13 +156,7 @@ namespace UnityEngine {
 		internal static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 
 		static List<Collider> All() {
-			List<Collider> all = new List<Collider>();
-			foreach (GameObject go in World.objects)
-				if (go.activeInHierarchy)
-					foreach (Collider c in go.GetComponents<Collider>())
-						if (c.isOn)
-							all.Add(c);
-			return all;
+			return World.colliders.FindAll(c => c.Usable);
 		}
 
 		// Every hit along the ray, nearest first; a collider that holds the start is skipped.
@@ -233,20 +227,19 @@ namespace UnityEngine {
 
 		// Moves the bodies, then sends the contact messages of pairs that start to overlap.
 		internal static void Step() {
-			foreach (GameObject go in World.objects.ToArray())
-				if (go.activeInHierarchy) {
-					Rigidbody body = go.GetComponent<Rigidbody>();
-					if (body != null)
-						body.Step(Time.fixedDeltaTime);
-				}
+			foreach (Rigidbody body in World.bodies.ToArray())
+				if (body.gameObject.activeInHierarchy)
+					body.Step(Time.fixedDeltaTime);
 			List<Collider> all = All();
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			List<(Collider, Collider)> starts = new List<(Collider, Collider)>();
+			Component[] moving = all.ConvertAll(c => c.Body).ToArray();
 			for (int i = 0; i < all.Count; i++) {
-				Component bodyA = all[i].Body;
 				for (int j = i + 1; j < all.Count; j++) {
 					Collider a = all[i], b = all[j];
-					if (bodyA == null && b.Body == null || ignored.Contains((a, b)) || a.transform.root == b.transform.root || !Overlap(a, b))
+					if (moving[i] == null && moving[j] == null || ignored.Contains((a, b)) || a.transform.root == b.transform.root || !Overlap(a, b))
+						continue;
+					if (!a.isTrigger && !b.isTrigger && (!Detects(a) || !Detects(b)))
 						continue;
 					now.Add((a, b));
 					if (!World.touching.Contains((a, b)))
@@ -261,7 +254,7 @@ namespace UnityEngine {
 				if (a.isTrigger || b.isTrigger) {
 					World.SendToObject(a.gameObject, "OnTriggerEnter", b);
 					World.SendToObject(b.gameObject, "OnTriggerEnter", a);
-				} else if (Detects(a) && Detects(b)) {
+				} else {
 					Vector3 point = b.Closest(a.Center);
 					World.SendToObject(a.gameObject, "OnCollisionEnter", new Collision { collider = b, contacts = new[] { new ContactPoint { point = point } } });
 					World.SendToObject(b.gameObject, "OnCollisionEnter", new Collision { collider = a, contacts = new[] { new ContactPoint { point = point } } });
