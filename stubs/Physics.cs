@@ -255,11 +255,26 @@ namespace UnityEngine {
 					World.SendToObject(a.gameObject, "OnTriggerEnter", b);
 					World.SendToObject(b.gameObject, "OnTriggerEnter", a);
 				} else {
+					Bounce(a, b);
 					Vector3 point = b.Closest(a.Center);
 					World.SendToObject(a.gameObject, "OnCollisionEnter", new Collision { collider = b, contacts = new[] { new ContactPoint { point = point } } });
 					World.SendToObject(b.gameObject, "OnCollisionEnter", new Collision { collider = a, contacts = new[] { new ContactPoint { point = point } } });
 				}
 			}
+		}
+
+		// The one response: two moving bodies that meet trade their speeds along the line between
+		// them, as equal masses do, so a drone or a shot can push a ball.
+		static void Bounce(Collider a, Collider b) {
+			if (!(a.Body is Rigidbody ra) || !(b.Body is Rigidbody rb) || ra.isKinematic || rb.isKinematic)
+				return;
+			Vector3 n = (b.Center - a.Center).normalized;
+			float closing = Vector3.Dot(ra.velocity - rb.velocity, n);
+			if (closing <= 0)
+				return;
+			float share = 2f * closing / (ra.mass + rb.mass);
+			ra.velocity = ra.velocity - n * (share * rb.mass);
+			rb.velocity = rb.velocity + n * (share * ra.mass);
 		}
 
 		static bool Detects(Collider c) { return !(c.Body is Rigidbody body) || body.detectCollisions; }

@@ -43,7 +43,7 @@ public static class GameScene {
 		Add<DroneBall>(gm.droneBall);
 		Rigidbody ball = Add<Rigidbody>(gm.droneBall);
 		ball.useGravity = false;
-		ball.drag = 0.5f;
+		ball.drag = 0.1f;
 		ball.constraints = RigidbodyConstraints.FreezePositionY;
 		Sphere(gm.droneBall, 0.5f);
 		Add<AudioSource>(gm.droneBall);

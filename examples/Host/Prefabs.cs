@@ -86,7 +86,6 @@ public static class Prefabs {
 		movement.joystick = Hidden("Joystick", hud);
 		Hidden("Target", p);
 		Hidden("Objective", p);
-		Build.Add<Camera>(Hidden("Win Camera", p));
 		return p;
 	}
 
@@ -118,7 +117,7 @@ public static class Prefabs {
 		return b;
 	}
 
-	// What both drones share: body, collider, sound, costumes and name tag.
+	// What both drones share: body, collider, sound, win camera, costumes and name tag.
 	static Rigidbody Drone(GameObject d, Health health) {
 		Rigidbody body = Build.Add<Rigidbody>(d);
 		body.useGravity = false;
@@ -126,6 +125,7 @@ public static class Prefabs {
 		body.constraints = RigidbodyConstraints.FreezePositionY;
 		Build.Sphere(d, 0.25f);
 		Build.Add<AudioSource>(d);
+		Build.Add<Camera>(Hidden("Win Camera", d));
 
 		// One hidden costume per name the menu's list holds.
 		GameObject costumes = Build.Obj("Costumes", d);
