@@ -93,9 +93,10 @@ public static class Prefabs {
 	static GameObject Bot() {
 		GameObject b = Build.Prefab("AI Player", null, "Player");
 		Build.Add<NetworkIdentity>(b);
+		// The bot sets its points before Health fills it up.
+		AIPlayer ai = Build.Add<AIPlayer>(b);
 		Health health = Build.Add<Health>(b);
 		Turret turret = Build.Add<Turret>(b);
-		AIPlayer ai = Build.Add<AIPlayer>(b);
 		ai.health = health;
 		ai.turret = turret;
 		ai.body = Drone(b, health);
