@@ -61,11 +61,6 @@ public class AIPlayer : NetworkBehaviour {
 	public GameObject wingMan;
 	public NetworkConnection wingManCon;
 
-	// GameManager.StartGame may make a new bot the Infected zombie (SetGun) before its Start.
-	void Awake () {
-		gm = GameObject.FindGameObjectWithTag ("GameManager").GetComponent<GameManager> ();
-	}
-
 	/// <summary>
 	/// Runs only on the server. Clients disable the component so the AI logic never runs twice, and
 	/// they only receive RPCs.

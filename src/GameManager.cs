@@ -566,7 +566,7 @@ public class GameManager : NetworkBehaviour
                     if (source.GetComponent<Health>().teamColor == "Blue") RpcAddPoints(source, 1);
                     if (blue >= scoreToWin) RpcWin(gameObject, "Blue");
                 }
-                else
+                else if (type == "Red")
                 {
                     red++;
                     if (source.GetComponent<Health>().teamColor == "Red") RpcAddPoints(source, 1);
@@ -902,9 +902,7 @@ public class GameManager : NetworkBehaviour
             // Setup Infected (Choose random player)
             if (gamemode == "Infected")
             {
-                GameObject[] allPlayers = GameObject.FindGameObjectsWithTag("Player");
-                int z = Random.Range(0, allPlayers.Length);
-                RpcChangeTeams(allPlayers[z], "Blue");
+                StartCoroutine(ChooseZombie());
             }
 
 
@@ -926,6 +924,16 @@ public class GameManager : NetworkBehaviour
                 StartCoroutine(CheckForSurvivors());
             }
         }
+    }
+
+    // The bots just made take their gun, colour and lives in their Start, so the zombie is chosen
+    // once they have started.
+    IEnumerator ChooseZombie()
+    {
+        yield return null;
+        GameObject[] allPlayers = GameObject.FindGameObjectsWithTag("Player");
+        int z = Random.Range(0, allPlayers.Length);
+        RpcChangeTeams(allPlayers[z], "Blue");
     }
 
     [ClientRpc]

@@ -257,7 +257,7 @@ public class MissionManager : NetworkBehaviour {
 		// The zone's trigger radius bounds the hold; the player fails on the first tick spent
 		// outside it.
 		if (objectiveStarted  &&  Vector3.Distance (target.transform.position, transform.position) < target.GetComponent<SphereCollider> ().radius) {
-			score++;
+			Objective (objectiveType, null);
 			int rand = Random.Range (0, missionSpawns.Length);
 			SpawnThis (missionSpawns[rand], 5f, false);
 
@@ -290,7 +290,7 @@ public class MissionManager : NetworkBehaviour {
 	IEnumerator Survival () {
 		yield return new WaitForSeconds (1f);
 		if (objectiveStarted) {
-			score++;
+			Objective (objectiveType, null);
 			int rand = Random.Range (0, missionSpawns.Length);
 			SpawnThis (missionSpawns[rand], 5f, false);
 
@@ -304,7 +304,7 @@ public class MissionManager : NetworkBehaviour {
 	IEnumerator Defend () {
 		yield return new WaitForSeconds (1f);
 		if (objectiveStarted) {
-			score++;
+			Objective (objectiveType, null);
 			int rand = Random.Range (0, missionSpawns.Length);
 			SpawnThis (missionSpawns[rand], 5f, false);
 
