@@ -28,10 +28,8 @@ namespace UnityEngine {
 	}
 
 	public class ParticleSystem : Component {
-		public bool isPlaying { get; private set; }
-
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public class Animator : Behaviour {

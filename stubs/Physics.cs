@@ -117,7 +117,7 @@ namespace UnityEngine {
 
 	public class BoxCollider : Collider {
 		public Vector3 center;
-		public Vector3 size = Vector3.one;
+		public Vector3 size = new Vector3(1, 1, 1);
 
 		internal override Vector3 Center { get { return transform.position + center; } }
 		internal override bool IsBox { get { return true; } }
