@@ -7,8 +7,8 @@ public class BotRules : GameTest {
 
 	[Fact]
 	public void RulesPointsUpgradesAndDifficultyScaleTheBot() {
-		GameObject drone = WeaponRules.Host("set MainMenu.numOfBots # of Bots : 1", "set MainMenu.maxHp Max Health : 150",
-			"set MainMenu.topSp Top Speed : 4", "set MainMenu.accel Acceleration : 3", "set MainMenu.botDifficulty 0.5");
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0", "set MainMenu.numOfBots # of Bots : 1", "set MainMenu.maxHp Max Health : 150",
+			"set MainMenu.topSp Top Speed : 4", "set MainMenu.accel Acceleration : 3", "set MainMenu.botDifficulty 0.5", "GameManager.StartGame");
 		AIPlayer bot = Find<AIPlayer>();
 		Health h = bot.health;
 		float start = h.health;
@@ -36,10 +36,10 @@ public class BotRules : GameTest {
 
 	[Fact]
 	public void StrategyFallsBackToAmmoFleeingOrSearching() {
-		GameObject drone = WeaponRules.Host("set MainMenu.numOfBots # of Bots : 1");
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0", "set MainMenu.numOfBots # of Bots : 1", "GameManager.StartGame");
 		AIPlayer bot = Find<AIPlayer>();
 		// Out of ammo, any ammo box in reach beats a nearer gun.
-		PowerUp box = WeaponRules.Spawn<PowerUp>("Prefabs/PowerUp", bot.transform.position + Vector3.right * 20);
+		PowerUp box = Spawn<PowerUp>("Prefabs/PowerUp", bot.transform.position + Vector3.right * 20);
 		box.SetPowerUp("Ammo");
 		bot.strategy = "Charge";
 		bot.turret.ammo = 0;

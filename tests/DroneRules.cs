@@ -3,19 +3,10 @@ using UnityEngine;
 using Xunit;
 
 public class DroneRules : GameTest {
-	static GameObject[] Bots() {
-		return Tagged("Player").Where(p => p.GetComponent<AIPlayer>() != null).ToArray();
-	}
-
-	static Health Me() {
-		return Session.LocalDrone().GetComponent<Health>();
-	}
-
 	[Fact]
 	public void Health_DamageIsScaledByModsSparesTeamMatesAndBoostsWearOff() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "MainMenu.UseTeams", "set MainMenu.numOfBots # of Bots : 2", "set MainMenu.botDifficulty 0.8",
-			"MainMenu.HostStart", "GameManager.JoinTeam Blue", "GameManager.StartGame");
-		Health me = Me();
+		Health me = Host(1, "MainMenu.UseTeams", "set MainMenu.numOfBots # of Bots : 2", "set MainMenu.botDifficulty 0.8",
+			"GameManager.JoinTeam Blue", "GameManager.StartGame").GetComponent<Health>();
 		Health a = Bots()[0].GetComponent<Health>(), b = Bots()[1].GetComponent<Health>();
 		a.GetDamaged(10, b.gameObject);
 		Assert.Equal(100, a.health);
@@ -46,10 +37,9 @@ public class DroneRules : GameTest {
 
 	[Fact]
 	public void Health_AHumanLosesLivesRespawnsThenIsOut() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "MainMenu.UseTeams", "MainMenu.ChangeLives 1", "MainMenu.ChangeLives 1",
-			"set MainMenu.numOfBots # of Bots : 1", "MainMenu.HostStart", "GameManager.JoinTeam Blue", "GameManager.StartGame");
+		Health me = Host(1, "MainMenu.UseTeams", "MainMenu.ChangeLives 1", "MainMenu.ChangeLives 1", "set MainMenu.numOfBots # of Bots : 1",
+			"GameManager.JoinTeam Blue", "GameManager.StartGame").GetComponent<Health>();
 		GameManager gm = Find<GameManager>();
-		Health me = Me();
 		Stats stats = me.GetComponent<Stats>();
 		GameObject bot = Bots()[0];
 		stats.EquipGun("Sniper Rifle", 1);
@@ -79,22 +69,22 @@ public class DroneRules : GameTest {
 
 	[Fact]
 	public void Health_ABotOutOfLivesLeavesOrWaitsForTheResurrectByMode() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "MainMenu.ChangeLives 1", "set MainMenu.numOfBots # of Bots : 1", "MainMenu.HostStart", "GameManager.StartGame");
+		Host(1, "MainMenu.ChangeLives 1", "set MainMenu.numOfBots # of Bots : 1", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		GameObject bot = Bots()[0];
-		bot.GetComponent<Health>().GetDamaged(1000, Session.LocalDrone());
+		bot.GetComponent<Health>().GetDamaged(1000, Me());
 		Assert.Equal(0, bot.GetComponent<Health>().lives);
 		Assert.Equal("Kills : 1", gm.scoreText.text);
 		Do("wait 0.1");
 		Assert.False(bot);
 
-		Do("GameManager.ReturnToMenu", "GameManager.ConfirmedToMenu", "wait 1.2", "MainMenu.HostGame", "MainMenu.ChangeGamemode", "MainMenu.ChangeGamemode",
-			"MainMenu.ChangeGamemode", "set MainMenu.numOfBots # of Bots : 1", "MainMenu.HostStart", "GameManager.JoinTeam Blue", "GameManager.StartGame");
+		Do("GameManager.ReturnToMenu", "GameManager.ConfirmedToMenu", "wait 1.2");
+		Host(3, "set MainMenu.numOfBots # of Bots : 1", "GameManager.JoinTeam Blue", "GameManager.StartGame");
 		Assert.Equal("Dodgeball", PlayerPrefs.GetString("Gamemode"));
 		gm = Find<GameManager>();
 		bot = Bots()[0];
 		Health health = bot.GetComponent<Health>();
-		health.GetDamaged(1000, Session.LocalDrone());
+		health.GetDamaged(1000, Me());
 		Do("wait 0.1");
 		Assert.True(bot);
 		Assert.False(bot.GetComponent<AIPlayer>().enabled);
@@ -106,8 +96,7 @@ public class DroneRules : GameTest {
 
 	[Fact]
 	public void Health_EnemiesDropGunsAndUpgradesOnlyInTheStatsGunMode() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "MainMenu.ChangeGunSystem", "MainMenu.ChangeGunSystem", "MainMenu.ChangeGunSystem",
-			"set MainMenu.numOfBots # of Bots : 0", "MainMenu.HostStart", "GameManager.StartGame");
+		Host(1, "MainMenu.ChangeGunSystem", "MainMenu.ChangeGunSystem", "MainMenu.ChangeGunSystem", "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		Assert.Equal("Stats", gm.gunMode);
 		Spawner spawner = Find<Spawner>();
@@ -115,7 +104,7 @@ public class DroneRules : GameTest {
 		GameObject[] enemies = Enumerable.Range(0, 6).Select(i => spawner.SpawnObject()).ToArray();
 		Vector3[] spots = enemies.Select(e => new Vector3(e.transform.position.x, 0, e.transform.position.z)).ToArray();
 		foreach (GameObject e in enemies)
-			e.GetComponent<Health>().GetDamaged(1000, Session.LocalDrone());
+			e.GetComponent<Health>().GetDamaged(1000, Me());
 		Do("wait 0.1");
 		Assert.All(enemies, e => Assert.False(e));
 		Assert.Equal("Kills : 6", gm.scoreText.text);
@@ -125,7 +114,7 @@ public class DroneRules : GameTest {
 		Assert.Contains(drops, d => d.GetComponent<PowerUp>() != null && d.GetComponent<PowerUp>().type != "Ammo");
 
 		gm.gunMode = "Random";
-		spawner.SpawnObject().GetComponent<Health>().GetDamaged(1000, Session.LocalDrone());
+		spawner.SpawnObject().GetComponent<Health>().GetDamaged(1000, Me());
 		Do("wait 0.1");
 		Assert.Equal(before.Length + 6, Tagged("Gun").Length + Tagged("PowerUp").Length);
 		NoErrors();
@@ -133,8 +122,7 @@ public class DroneRules : GameTest {
 
 	[Fact]
 	public void Stats_UpgradesApplyTheFormulasToTheDronesParts() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "set MainMenu.numOfBots # of Bots : 0", "MainMenu.HostStart");
-		GameObject drone = Session.LocalDrone();
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0");
 		Stats stats = drone.GetComponent<Stats>();
 		foreach (string stat in new[] { "Max Health", "Max Health", "Max Health", "Top Speed", "Top Speed", "Acceleration", "Damage", "Fire Rate", "Fire Rate", "None" })
 			stats.Upgrade(stat);
@@ -165,8 +153,7 @@ public class DroneRules : GameTest {
 
 	[Fact]
 	public void Stats_EquipGunTakesTheGivenAmmoElseTheSetAmmoElseAFullLoad() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "set MainMenu.numOfBots # of Bots : 0", "MainMenu.HostStart", "GameManager.StartGame");
-		Stats stats = Session.LocalDrone().GetComponent<Stats>();
+		Stats stats = Host(1, "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame").GetComponent<Stats>();
 		Combat combat = stats.GetComponent<Combat>();
 		stats.EquipGun("Shotgun", 3);
 		Do("wait 0.1");
@@ -191,9 +178,7 @@ public class DroneRules : GameTest {
 
 	[Fact]
 	public void Stats_PickupsReachGunPowerUpAndFlag() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "MainMenu.ChangeGamemode", "MainMenu.ChangeGamemode", "MainMenu.UseTeams",
-			"set MainMenu.numOfBots # of Bots : 0", "MainMenu.HostStart", "GameManager.StartGame");
-		Health me = Me();
+		Health me = Host(3, "MainMenu.UseTeams", "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame").GetComponent<Health>();
 		Stats stats = me.GetComponent<Stats>();
 		Gun drop = Tagged("Gun").Select(g => g.GetComponent<Gun>()).First(g => g.gunName.text == "Sniper Rifle");
 		stats.PickupGun(drop.gameObject);

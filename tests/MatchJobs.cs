@@ -8,31 +8,11 @@ using UnityEngine.UI;
 using Xunit;
 
 public class MatchJobs : GameTest {
-	// Steers the local drone with the axes until it is that close to the target.
-	static void FlyTo(Transform target, float within) {
-		Transform drone = Session.LocalDrone().transform;
-		for (int i = 0; i < 100 && Vector3.Distance(drone.position, target.position) > within; i++) {
-			Vector3 d = (target.position - drone.position).normalized;
-			Do(FormattableString.Invariant($"axis Forward {d.z}"), FormattableString.Invariant($"axis Right {d.x}"), "wait 0.1");
-		}
-		Do("axis Forward 0", "axis Right 0");
-	}
-
-	static string Aim(GameObject target) {
-		return FormattableString.Invariant($"aim {target.transform.position.x} {target.transform.position.z}");
-	}
-
-	static GameObject Bot() {
-		return Tagged("Player").First(p => p.GetComponent<AIPlayer>() != null);
-	}
-
 	[Fact]
 	public void G1_HostingSetsUpTheChosenMapAndRules() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "MainMenu.ChangeGamemode", "MainMenu.ChangeGamemode", "MainMenu.UseTeams",
-			"MainMenu.ChangeLives 1", "MainMenu.ChangeLives 1", "set MainMenu.mapText Castle", "set MainMenu.startGun Shotgun",
-			"set MainMenu.maxHp Max Health : 150", "set MainMenu.topSp Top Speed : 2", "MainMenu.HostStart");
+		GameObject drone = Host(3, "MainMenu.UseTeams", "MainMenu.ChangeLives 1", "MainMenu.ChangeLives 1", "set MainMenu.mapText Castle",
+			"set MainMenu.startGun Shotgun", "set MainMenu.maxHp Max Health : 150", "set MainMenu.topSp Top Speed : 2");
 		GameManager gm = Find<GameManager>();
-		GameObject drone = Session.LocalDrone();
 		Assert.True(NetworkServer.active && Find<CustomDiscovery>().running);
 		Assert.Equal(gm.castle, gm.activeMap);
 		Assert.True(gm.castle.activeSelf && !gm.garden.activeSelf);
@@ -87,9 +67,8 @@ public class MatchJobs : GameTest {
 
 	[Fact]
 	public void G3_TeamsAreChosenBeforeTheStart() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "MainMenu.UseTeams", "set MainMenu.numOfBots # of Bots : 2", "MainMenu.HostStart");
+		GameObject drone = Host(1, "MainMenu.UseTeams", "set MainMenu.numOfBots # of Bots : 2");
 		GameManager gm = Find<GameManager>();
-		GameObject drone = Session.LocalDrone();
 		Assert.Equal("Choose your Teams", gm.startGameButtonText.text);
 		Assert.False(gm.startGameButtonText.transform.parent.GetComponent<Button>().enabled);
 		Do("GameManager.JoinTeam Blue");
@@ -101,7 +80,7 @@ public class MatchJobs : GameTest {
 		Assert.True(gm.startGameButtonText.transform.parent.GetComponent<Button>().enabled);
 
 		Do("GameManager.StartGame");
-		GameObject[] bots = Tagged("Player").Where(p => p.GetComponent<AIPlayer>() != null).ToArray();
+		GameObject[] bots = Bots();
 		Assert.Equal(2, bots.Length);
 		Assert.All(bots, b => Assert.Equal("Red", b.GetComponent<Health>().teamColor));
 		Assert.All(bots, b => Assert.InRange(Vector3.Distance(b.transform.position, gm.redSpawn.transform.position), 0, 1.5f));
@@ -113,8 +92,7 @@ public class MatchJobs : GameTest {
 
 	[Fact]
 	public void G4_TheAxesFlyTheDroneAndTheCameraFollows() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "set MainMenu.numOfBots # of Bots : 0", "MainMenu.HostStart", "GameManager.StartGame");
-		GameObject drone = Session.LocalDrone();
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		Vector3 start = drone.transform.position;
 		Do("axis Forward 1", "wait 1");
 		Assert.InRange(drone.transform.position.z - start.z, 0.5f, 3);
@@ -135,10 +113,9 @@ public class MatchJobs : GameTest {
 
 	[Fact]
 	public void G5_ShotsFollowTheAimAtTheGunsRateAndCountAmmo() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "set MainMenu.numOfBots # of Bots : 1", "set MainMenu.botDifficulty 0.5", "MainMenu.HostStart", "GameManager.StartGame");
-		GameObject bot = Bot();
-		Combat combat = Session.LocalDrone().GetComponent<Combat>();
-		Do(Aim(bot), "fire on", "wait 0.5");
+		Combat combat = Host(1, "set MainMenu.numOfBots # of Bots : 1", "set MainMenu.botDifficulty 0.5", "GameManager.StartGame").GetComponent<Combat>();
+		GameObject bot = Bots()[0];
+		Do(Aim(bot.transform.position), "fire on", "wait 0.5");
 		Assert.Equal(42, combat.ammo);
 		Assert.Equal("Ammo: 42/45", combat.ammoText.text);
 		Assert.True(combat.laser.enabled);
@@ -152,13 +129,12 @@ public class MatchJobs : GameTest {
 
 	[Fact]
 	public void G6_AKillIsCreditedAndTheBotRespawnsWithALifeLess() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "MainMenu.ChangeLives 1", "MainMenu.ChangeLives 1", "set MainMenu.numOfBots # of Bots : 1",
-			"set MainMenu.botDifficulty 0.5", "MainMenu.HostStart", "GameManager.StartGame");
+		Host(1, "MainMenu.ChangeLives 1", "MainMenu.ChangeLives 1", "set MainMenu.numOfBots # of Bots : 1", "set MainMenu.botDifficulty 0.5", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
-		GameObject bot = Bot();
+		GameObject bot = Bots()[0];
 		Health health = bot.GetComponent<Health>();
 		for (int i = 0; i < 20 && health.health > 0; i++)
-			Do(Aim(bot), "fire on", "wait 0.25");
+			Do(Aim(bot.transform.position), "fire on", "wait 0.25");
 		Do("fire off");
 		Assert.True(health.health <= 0);
 		Assert.Equal(1, health.lives);
@@ -174,21 +150,20 @@ public class MatchJobs : GameTest {
 
 	[Fact]
 	public void G7_GunDropsRefillTheSameGunOrSwapGuns() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "set MainMenu.startGun Shotgun", "set MainMenu.numOfBots # of Bots : 0", "MainMenu.HostStart", "GameManager.StartGame");
-		Combat combat = Session.LocalDrone().GetComponent<Combat>();
+		Combat combat = Host(1, "set MainMenu.startGun Shotgun", "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame").GetComponent<Combat>();
 		int max = GunStats.GetMaxAmmo("Shotgun");
 		Do("fire on", "wait 0.1", "fire off");
 		int used = max - combat.ammo;
 		Assert.True(used > 0);
 		Gun[] drops = Tagged("Gun").Select(g => g.GetComponent<Gun>()).ToArray();
 		Gun same = drops.Single(g => g.gunName.text == "Shotgun");
-		FlyTo(same.transform, 0.5f);
+		FlyTo(same.transform, 10, 0.5f);
 		Do("Gun.PickupGun");
 		Assert.Equal(max, combat.ammo);
 		Assert.Equal(max - used, same.ammo);
 
 		Gun other = drops.Single(g => g.gunName.text == "Sniper Rifle");
-		FlyTo(other.transform, 0.5f);
+		FlyTo(other.transform, 10, 0.5f);
 		Do("Gun.PickupGun");
 		Assert.Equal("Sniper Rifle", combat.gunType);
 		Assert.Equal(GunStats.GetMaxAmmo("Sniper Rifle"), combat.ammo);
@@ -203,13 +178,12 @@ public class MatchJobs : GameTest {
 
 	[Fact]
 	public void G8_BotsHuntTargetsInRangeScaledByDifficulty() {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "set MainMenu.numOfBots # of Bots : 1", "set MainMenu.botDifficulty 0.8", "MainMenu.HostStart", "GameManager.StartGame");
-		GameObject bot = Bot();
-		Health me = Session.LocalDrone().GetComponent<Health>();
+		Health me = Host(1, "set MainMenu.numOfBots # of Bots : 1", "set MainMenu.botDifficulty 0.8", "GameManager.StartGame").GetComponent<Health>();
+		GameObject bot = Bots()[0];
 		Health health = bot.GetComponent<Health>();
 		Assert.Equal(new[] { 1.2f, 0.8f, 0.8f }, new[] { health.armorMod, health.damageMod, health.speedMod }.Select(m => (float)Math.Round(m, 3)));
 		Assert.Equal("NoTarget", bot.GetComponent<AIPlayer>().strategy);
-		FlyTo(bot.transform, 3);
+		FlyTo(bot.transform, 10, 3);
 		for (int i = 0; i < 50 && me.health == 100; i++)
 			Do("wait 0.1");
 		Assert.Equal(Session.LocalDrone(), bot.GetComponent<Turret>().target);

@@ -42,7 +42,7 @@ public class MenuJobs : GameTest {
 		Do("MainMenu.ChangeScoreToWin 1", "MainMenu.ChangeLives 1", "MainMenu.ChangeLives 1", "MainMenu.UseTeams", "MainMenu.UseAmmo", "MainMenu.ChangeGunSystem", "MainMenu.BackToMain");
 		Assert.False(menu.hostOptions.activeSelf);
 		Assert.True(menu.mainButtons.activeSelf);
-		Do("MainMenu.HostGame", "MainMenu.HostStart");
+		Host(0);
 		Assert.Equal(1, SceneManager.ActiveScene);
 		Assert.Equal(1, PlayerPrefs.GetInt("Host"));
 		Assert.Equal("Elimination", PlayerPrefs.GetString("Gamemode"));

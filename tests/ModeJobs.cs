@@ -1,67 +1,22 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// A match hosted from the menu, and a pilot who flies by the axes and aims by the mouse.
-public abstract class ModeTest : GameTest {
-	// page: the clicks of ChangeGamemode from Swarm (1 Elimination, 2 King Of The Hill, 3 Capture The Flag,
-	// 4 Dodgeball, 5 Infected, 6 Drone Ball).
-	protected static void Host(int page, params string[] setup) {
-		Do("set MainMenu.playerName Ace", "MainMenu.HostGame");
-		Do(Enumerable.Repeat("MainMenu.ChangeGamemode", page).Concat(setup).Append("MainMenu.HostStart").ToArray());
-	}
-
-	protected static GameObject Me() {
-		return Session.LocalDrone();
-	}
-
-	protected static GameObject[] Bots() {
-		return Tagged("Player").Where(p => p.GetComponent<AIPlayer>() != null).ToArray();
-	}
-
-	protected static string F(float v) {
-		return v.ToString("0.##", CultureInfo.InvariantCulture);
-	}
-
-	protected static void Aim(Vector3 at) {
-		Do("aim " + F(at.x) + " " + F(at.z));
-	}
-
-	// A tenth of a second flying towards a point, letting go of the axes on it.
-	protected static void Steer(Vector3 to) {
-		Vector3 d = to - Me().transform.position;
-		d.y = 0;
-		d = d.magnitude < 0.3f ? Vector3.zero : d.normalized;
-		Do("axis Forward " + F(d.z), "axis Right " + F(d.x), "wait 0.1");
-	}
-
-	protected static void FlyTo(Vector3 to, float seconds) {
-		for (float t = 0; t < seconds; t += 0.1f)
-			Steer(to);
-	}
-
+public class ModeJobs : GameTest {
 	// Chases a target with the trigger held until it dies or the time is up.
-	protected static void Hunt(GameObject target, float seconds) {
+	static void Hunt(GameObject target, float seconds) {
 		Do("fire on");
 		for (float t = 0; t < seconds && target.GetComponent<Health>().health > 0; t += 0.1f) {
-			Aim(target.transform.position);
+			Do(Aim(target.transform.position));
 			Steer(target.transform.position);
 		}
 		Do("fire off");
 	}
 
-	protected static Transform ShownHill(GameManager gm) {
-		return gm.activeMap.transform.Find("Hills").Cast<Transform>().Single(h => h.GetComponent<MeshRenderer>().enabled);
-	}
-}
-
-public class ModeJobs : ModeTest {
 	[Fact]
 	public void G9_EliminationKillScoresAndWinsThenTheMenuOpens() {
-		Host(1, "MainMenu.ChangeScoreToWin -9", "set MainMenu.numOfBots # of Bots : 1");
-		Do("GameManager.StartGame");
+		Host("Ace", 1, "MainMenu.ChangeScoreToWin -9", "set MainMenu.numOfBots # of Bots : 1", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		Hunt(Bots()[0], 10);
 		Assert.Equal(100, gm.points);
@@ -78,11 +33,10 @@ public class ModeJobs : ModeTest {
 
 	[Fact]
 	public void G10_KingOfTheHillScoresTheLonePlayerOnTheShownHillWhichMoves() {
-		Host(2, "MainMenu.UseTeams", "MainMenu.ChangeScoreToWin -3", "set MainMenu.numOfBots # of Bots : 0");
-		Do("GameManager.StartGame");
+		Host("Ace", 2, "MainMenu.UseTeams", "MainMenu.ChangeScoreToWin -3", "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		Transform first = ShownHill(gm);
-		FlyTo(first.position, 25);
+		FlyTo(first, 25);
 		int points = gm.points;
 		Assert.InRange(points, 10, 20);
 		Do("wait 2");
@@ -105,17 +59,16 @@ public class ModeJobs : ModeTest {
 
 	[Fact]
 	public void G11_CaptureTheFlagCarriedToTheCapturePointScoresAndWins() {
-		Host(3, "MainMenu.UseTeams", "MainMenu.ChangeScoreToWin -2", "set MainMenu.numOfBots # of Bots : 0");
-		Do("GameManager.StartGame");
+		Host("Ace", 3, "MainMenu.UseTeams", "MainMenu.ChangeScoreToWin -2", "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		Flag flag = Find<Flag>();
 		Assert.Equal("Neutral", flag.flagColor);
-		FlyTo(flag.transform.position, 12);
+		FlyTo(flag.transform, 12);
 		Assert.True(flag.display.enabled);
 		Do("Flag.PickupFlag");
 		Assert.Same(Me().transform, flag.transform.parent);
 		Transform point = gm.activeMap.transform.Cast<Transform>().Single(t => t.tag == "CapturePoint" && t.name == "Neutral");
-		FlyTo(point.position, 14);
+		FlyTo(point, 14);
 		Assert.Equal("Captures : 1\nKills : 0", gm.scoreText.text);
 		Assert.True(flag == null);
 		Assert.StartsWith("Ace", gm.playerWins.text);
@@ -126,8 +79,7 @@ public class ModeJobs : ModeTest {
 
 	[Fact]
 	public void G12_DodgeballLastTeamWithDronesWins() {
-		Host(4, "set MainMenu.numOfBots # of Bots : 1");
-		Do("GameManager.JoinTeam Blue", "GameManager.StartGame");
+		Host("Ace", 4, "set MainMenu.numOfBots # of Bots : 1", "GameManager.JoinTeam Blue", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		Assert.Equal("Arena", gm.activeMap.name);
 		Assert.True(gm.dodgeBallWall.activeSelf);
@@ -149,8 +101,7 @@ public class ModeJobs : ModeTest {
 
 	[Fact]
 	public void G13_InfectedMakesOneZombieAndTheSurvivorsWinAtTheScore() {
-		Host(5, "MainMenu.ChangeScoreToWin -3", "set MainMenu.numOfBots # of Bots : 1");
-		Do("GameManager.StartGame");
+		Host("Ace", 5, "MainMenu.ChangeScoreToWin -3", "set MainMenu.numOfBots # of Bots : 1", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		GameObject zombie = Tagged("Player").Single(p => p.GetComponent<Health>().teamColor == "Blue");
 		Assert.Equal("Colors/Green", zombie.transform.Find("Core").GetComponent<MeshRenderer>().material.name);
@@ -170,8 +121,7 @@ public class ModeJobs : ModeTest {
 
 	[Fact]
 	public void G14_SwarmWavesGrowUntilAllAreDownAndAWingmanCanBeHired() {
-		Host(0);
-		Do("GameManager.StartGame", "wait 8");
+		Host("Ace", 0, "GameManager.StartGame", "wait 8");
 		GameManager gm = Find<GameManager>();
 		Swarm swarm = Find<Swarm>();
 		Assert.Equal("Wave : 1", gm.teamScoreText.text);
@@ -194,8 +144,7 @@ public class ModeJobs : ModeTest {
 
 		Session.Start();
 		Do("MainMenu.ShowCodeInput true", "set MainMenu.specialCode Chef", "MainMenu.EnteredCode");
-		Host(0);
-		Do("GameManager.StartGame", "GameManager.HireWingman", "set GameManager.wingmanName Buddy");
+		Host("Ace", 0, "GameManager.StartGame", "GameManager.HireWingman", "set GameManager.wingmanName Buddy");
 		gm = Find<GameManager>();
 		Assert.Equal("290", gm.lensText.text);
 		Assert.Equal(290, PlayerPrefs.GetInt("Lenses"));
@@ -210,8 +159,7 @@ public class ModeJobs : ModeTest {
 
 	[Fact]
 	public void G15_DroneBallPushedIntoTheNetScoresAndWins() {
-		Host(6, "MainMenu.ChangeScoreToWin -2", "set MainMenu.numOfBots # of Bots : 0");
-		Do("GameManager.JoinTeam Blue", "GameManager.StartGame");
+		Host("Ace", 6, "MainMenu.ChangeScoreToWin -2", "set MainMenu.numOfBots # of Bots : 0", "GameManager.JoinTeam Blue", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		GameObject ball = gm.droneBall;
 		Assert.True(ball.activeInHierarchy);
@@ -234,8 +182,7 @@ public class ModeJobs : ModeTest {
 
 	[Fact]
 	public void G16_InGameMenuSettingsReplayAndQuit() {
-		Host(1, "MainMenu.ChangeScoreToWin -9", "set MainMenu.numOfBots # of Bots : 0");
-		Do("GameManager.StartGame", "GameManager.ToggleMenu", "GameManager.ToggleSettings");
+		Host("Ace", 1, "MainMenu.ChangeScoreToWin -9", "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame", "GameManager.ToggleMenu", "GameManager.ToggleSettings");
 		GameManager gm = Find<GameManager>();
 		Assert.True(gm.menu.activeSelf && gm.settings.activeSelf);
 		Do("set GameManager.effectsVolSlider 0.2", "set GameManager.musicVolSlider 0.3", "GameManager.ReturnToMenu", "GameManager.QuitGame");
@@ -259,7 +206,7 @@ public class ModeJobs : ModeTest {
 		Do("wait 1");
 		Assert.Equal(0, SceneManager.ActiveScene);
 
-		Do("MainMenu.HostGame", "MainMenu.HostStart", "GameManager.ToggleMenu", "GameManager.QuitGame", "GameManager.ConfirmedQuit");
+		Host(0, "GameManager.ToggleMenu", "GameManager.QuitGame", "GameManager.ConfirmedQuit");
 		Assert.True(Engine.QuitRequested);
 		NoErrors();
 	}
@@ -274,11 +221,11 @@ public class ModeJobs : ModeTest {
 		Mission mission = mm.target.GetComponent<Mission>();
 		Assert.Equal(mission.missionType, mm.objectiveType);
 		Assert.Equal(mission.scoreNeeded, mm.scoreNeeded);
-		FlyTo(mm.target.transform.position, 10);
+		FlyTo(mm.target.transform, 10);
 		Assert.Equal(mission.secondaryObj, mm.objective);
 		if (mm.objectiveType == "Capture") {
 			Assert.NotNull(mm.heldItem);
-			FlyTo(mm.objective.transform.position, 10);
+			FlyTo(mm.objective.transform, 10);
 			Assert.True(mm.heldItem == null);
 		} else {
 			for (int i = 0; i < 100 && mm.score < mm.scoreNeeded; i++)

@@ -2,12 +2,11 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class ModeRules : ModeTest {
+public class ModeRules : GameTest {
 	[Fact]
 	public void Elimination_KillsScoreAndWinByLastingAloneOrByTeamKills() {
 		// Alone with lives: a kill scores 100 and the last drone standing wins.
-		Host(1, "MainMenu.ChangeScoreToWin -8", "MainMenu.ChangeLives 1", "set MainMenu.numOfBots # of Bots : 1");
-		Do("GameManager.StartGame");
+		Host("Ace", 1, "MainMenu.ChangeScoreToWin -8", "MainMenu.ChangeLives 1", "set MainMenu.numOfBots # of Bots : 1", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		GameObject bot = Bots()[0];
 		gm.Objective("Kill", 1, Me());
@@ -23,8 +22,7 @@ public class ModeRules : ModeTest {
 
 		// In teams each kill counts for the killer's team, a bot's too, and the team's kills win.
 		Session.Start();
-		Host(1, "MainMenu.UseTeams", "MainMenu.ChangeScoreToWin -8", "set MainMenu.numOfBots # of Bots : 1");
-		Do("GameManager.JoinTeam Blue", "GameManager.StartGame");
+		Host("Ace", 1, "MainMenu.UseTeams", "MainMenu.ChangeScoreToWin -8", "set MainMenu.numOfBots # of Bots : 1", "GameManager.JoinTeam Blue", "GameManager.StartGame");
 		gm = Find<GameManager>();
 		bot = Bots()[0];
 		gm.Objective("Kill", 1, Me());
@@ -43,8 +41,7 @@ public class ModeRules : ModeTest {
 	[Fact]
 	public void ObjectiveModes_ScoreOnlyTheirOwnEventsAndWinAtTheScore() {
 		// King Of The Hill in teams: kills apart, a contest scores the drone, the team's points win.
-		Host(2, "MainMenu.ChangeScoreToWin -5", "set MainMenu.numOfBots # of Bots : 0");
-		Do("GameManager.JoinTeam Blue", "GameManager.StartGame");
+		Host("Ace", 2, "MainMenu.ChangeScoreToWin -5", "set MainMenu.numOfBots # of Bots : 0", "GameManager.JoinTeam Blue", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		gm.Objective("Kill", 1, Me());
 		gm.Objective("Contest", 1, Me());
@@ -60,8 +57,7 @@ public class ModeRules : ModeTest {
 
 		// Capture The Flag: a capture scores the carrier and the team.
 		Session.Start();
-		Host(3, "MainMenu.ChangeScoreToWin -1", "set MainMenu.numOfBots # of Bots : 0");
-		Do("GameManager.JoinTeam Red", "GameManager.StartGame");
+		Host("Ace", 3, "MainMenu.ChangeScoreToWin -1", "set MainMenu.numOfBots # of Bots : 0", "GameManager.JoinTeam Red", "GameManager.StartGame");
 		gm = Find<GameManager>();
 		gm.Objective("Kill", 1, Me());
 		gm.Objective("Capture", 1, Me());
@@ -74,8 +70,7 @@ public class ModeRules : ModeTest {
 
 		// Drone Ball: a goal scores the net's team, and the hitter only in its own team's net.
 		Session.Start();
-		Host(6, "MainMenu.ChangeScoreToWin -1", "set MainMenu.numOfBots # of Bots : 0");
-		Do("GameManager.JoinTeam Blue", "GameManager.StartGame");
+		Host("Ace", 6, "MainMenu.ChangeScoreToWin -1", "set MainMenu.numOfBots # of Bots : 0", "GameManager.JoinTeam Blue", "GameManager.StartGame");
 		gm = Find<GameManager>();
 		gm.Objective("Red", 1, Me());
 		Assert.Equal("Scores : 0", gm.scoreText.text);
@@ -92,8 +87,7 @@ public class ModeRules : ModeTest {
 
 	[Fact]
 	public void SurvivalModes_ZombiesWinWithoutSurvivorsAndAChamBringsItsTeamBack() {
-		Host(5, "set MainMenu.numOfBots # of Bots : 1");
-		Do("GameManager.StartGame");
+		Host("Ace", 5, "set MainMenu.numOfBots # of Bots : 1", "GameManager.StartGame");
 		GameManager gm = Find<GameManager>();
 		GameObject survivor = Tagged("Player").Single(p => p.GetComponent<Health>().teamColor == "Red");
 		survivor.GetComponent<Health>().GetDamaged(1000, null);
@@ -105,15 +99,14 @@ public class ModeRules : ModeTest {
 
 		// Dodgeball: a Blue shot at the Blue cham brings the fallen Blue bot back.
 		Session.Start();
-		Host(4, "set MainMenu.numOfBots # of Bots : 3");
-		Do("GameManager.JoinTeam Blue", "GameManager.StartGame");
+		Host("Ace", 4, "set MainMenu.numOfBots # of Bots : 3", "GameManager.JoinTeam Blue", "GameManager.StartGame");
 		AIPlayer ally = Bots().Single(b => b.GetComponent<Health>().teamColor == "Blue").GetComponent<AIPlayer>();
 		ally.health.GetDamaged(1000, Bots().First(b => b != ally.gameObject));
 		Assert.False(ally.enabled);
 		Transform cham = Engine.Objects.Single(g => g.name.StartsWith("Blue Cham")).transform;
 		Do("fire on");
 		for (int i = 0; i < 40 && !ally.enabled; i++) {
-			Aim(cham.position);
+			Do(Aim(cham.position));
 			Steer(cham.position + new Vector3(-2, 0, 0));
 		}
 		Do("fire off");
@@ -132,8 +125,7 @@ public class ModeRules : ModeTest {
 	[Fact]
 	public void KOTH_ScoresALoneDroneOrOneTeamOnTheHillAndMovesItEvery30s() {
 		// Without teams: a lone living drone on the hill scores each second; two there, nobody.
-		Host(2, "MainMenu.UseTeams", "set MainMenu.numOfBots # of Bots : 1");
-		Do("GameManager.StartGame");
+		Host("Ace", 2, "MainMenu.UseTeams", "set MainMenu.numOfBots # of Bots : 1", "GameManager.StartGame");
 		float start = Time.time - 0.1f;
 		GameManager gm = Find<GameManager>();
 		Transform hill = ShownHill(gm);
@@ -141,7 +133,7 @@ public class ModeRules : ModeTest {
 		Park(bot, hill.position);
 		Do("wait 2");
 		Assert.Equal(2, gm.aiPoints[0]);
-		FlyTo(hill.position, 10);
+		FlyTo(hill, 10);
 		int points = gm.aiPoints[0];
 		Do("wait 2");
 		Assert.Equal(points, gm.aiPoints[0]);
@@ -157,8 +149,7 @@ public class ModeRules : ModeTest {
 
 		// In teams: two Red drones on it score each and their team once a second; a Blue drone there stops it.
 		Session.Start();
-		Host(2, "set MainMenu.numOfBots # of Bots : 2");
-		Do("GameManager.JoinTeam Blue", "GameManager.StartGame");
+		Host("Ace", 2, "set MainMenu.numOfBots # of Bots : 2", "GameManager.JoinTeam Blue", "GameManager.StartGame");
 		gm = Find<GameManager>();
 		hill = ShownHill(gm);
 		Assert.All(Bots(), b => Assert.Equal("Red", b.GetComponent<Health>().teamColor));
@@ -167,7 +158,7 @@ public class ModeRules : ModeTest {
 		Do("wait 2");
 		Assert.Equal(new[] { 2, 2 }, gm.aiPoints);
 		Assert.Equal("Blue : 0\nRed : 2", gm.teamScoreText.text);
-		FlyTo(hill.position, 10);
+		FlyTo(hill, 10);
 		int red = gm.red;
 		Do("wait 2");
 		Assert.Equal(red, gm.red);
@@ -179,8 +170,7 @@ public class ModeRules : ModeTest {
 	[Fact]
 	public void Swarm_WavesGrowTheQueueAndFieldUntil50AndEveryTenthBringsTheBoss() {
 		Do("MainMenu.ShowCodeInput true", "set MainMenu.specialCode Chef", "MainMenu.EnteredCode");
-		Host(0);
-		Do("GameManager.StartGame", "GameManager.HireWingman");
+		Host("Ace", 0, "GameManager.StartGame", "GameManager.HireWingman");
 		GameManager gm = Find<GameManager>();
 		Swarm swarm = Find<Swarm>();
 		Assert.Equal(2, swarm.enemyQueue.Count);
@@ -249,12 +239,12 @@ public class ModeRules : ModeTest {
 		// Hold scores each second inside the zone, with spawns, and fails once outside it.
 		mm.objectiveType = "Hold";
 		mm.score = 0;
-		FlyTo(zone.transform.position, 10);
+		FlyTo(zone.transform, 10);
 		mm.StartObjective(zone.GetComponent<Mission>().possibleSpawns);
 		Do("wait 2.05");
 		Assert.Equal(2, mm.score);
 		Assert.NotEmpty(Tagged("Enemy"));
-		FlyTo(zone.transform.position + new Vector3(6, 0, 0), 4);
+		FlyTo(zone.transform, 4, 0, new Vector3(6, 0, 0));
 		Assert.Equal("None", mm.objectiveType);
 		int score = mm.score;
 		Do("wait 2");

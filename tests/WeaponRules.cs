@@ -3,20 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class WeaponRules : GameTest {
-	// Hosts an Elimination match (teams off, ammo on, guns spawned, no bots) with those option
-	// clicks and starts it; returns the host's drone.
-	internal static GameObject Host(params string[] options) {
-		Do("MainMenu.HostGame", "MainMenu.ChangeGamemode", "set MainMenu.numOfBots # of Bots : 0");
-		Do(options);
-		Do("MainMenu.HostStart", "GameManager.StartGame");
-		return Session.LocalDrone();
-	}
-
-	internal static T Spawn<T>(string path, Vector3 at, Vector3 facing = default) where T : Component {
-		GameObject prefab = Resources.Load(path) as GameObject;
-		return Object.Instantiate(prefab, at, facing == default ? Quaternion.identity : Quaternion.LookRotation(facing)).GetComponent<T>();
-	}
-
 	static Gun Drop(string gun, Vector3 at, int ammo = -1) {
 		Gun drop = Spawn<Gun>("Prefabs/Gun Drops", at);
 		drop.SetGun(gun);
@@ -45,7 +31,7 @@ public class WeaponRules : GameTest {
 
 	[Fact]
 	public void SameGunDropRefillsUpToTheMaxAndKeepsTheRest() {
-		GameObject drone = Host();
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		Combat c = drone.GetComponent<Combat>();
 		Gun drop = Drop("Tripleshot", drone.transform.position);
 		c.ammo = 40;
@@ -63,7 +49,7 @@ public class WeaponRules : GameTest {
 
 	[Fact]
 	public void DifferentGunSwapsGunsAndAmmoAndTheOldGunStaysFifteenSeconds() {
-		GameObject drone = Host();
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		Combat c = drone.GetComponent<Combat>();
 		c.ammo = 20;
 		Gun drop = Drop("Sniper Rifle", drone.transform.position);
@@ -87,7 +73,7 @@ public class WeaponRules : GameTest {
 
 	[Fact]
 	public void BotsSwapByTouchAndAnEmptyBotsDropRunsOutItsTimer() {
-		Host("set MainMenu.numOfBots # of Bots : 1");
+		Host(1, "set MainMenu.numOfBots # of Bots : 0", "set MainMenu.numOfBots # of Bots : 1", "GameManager.StartGame");
 		Turret bot = Find<Turret>();
 		Gun drop = Drop("Sniper Rifle", bot.transform.position);
 		Do("wait 0.04");
@@ -111,13 +97,14 @@ public class WeaponRules : GameTest {
 	}
 
 	static string[] Rehost(string option) {
-		Do("GameManager.ReturnToMenu", "GameManager.ConfirmedToMenu", "wait 1.2", "MainMenu.HostGame", option, "MainMenu.HostStart");
+		Do("GameManager.ReturnToMenu", "GameManager.ConfirmedToMenu", "wait 1.2");
+		Host(0, option);
 		return Held();
 	}
 
 	[Fact]
 	public void GunSpawnersDropTheNamedGunARandomGunOrAmmoByGunMode() {
-		Host();
+		Host(1, "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		GunSpawner[] spawners = Find<GameManager>().activeMap.transform.GetChild(1).Cast<Transform>().Select(t => t.GetComponent<GunSpawner>()).ToArray();
 		string[] named = spawners.Select(s => s.gunToSpawn).ToArray();
 		Assert.Equal(named, Held());
@@ -140,7 +127,7 @@ public class WeaponRules : GameTest {
 
 	[Fact]
 	public void SpawnerPicksByWeightAroundItselfAndNothingWhenNoChance() {
-		Host("MainMenu.ChangeGunSystem", "MainMenu.ChangeGunSystem", "MainMenu.ChangeGunSystem");
+		Host(1, "set MainMenu.numOfBots # of Bots : 0", "MainMenu.ChangeGunSystem", "MainMenu.ChangeGunSystem", "MainMenu.ChangeGunSystem", "GameManager.StartGame");
 		Spawner s = Find<Spawner>();
 		Assert.True(s.enabled);
 		int zombies = 0;
@@ -164,7 +151,7 @@ public class WeaponRules : GameTest {
 
 	[Fact]
 	public void CustomShotsHalveDamageEachHitAndExplosionsFallOffWithDistance() {
-		GameObject drone = Host();
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		Vector3 p = new Vector3(0, 0, -90);
 		Health[] line = Line("Gunner", p + Vector3.right * 1.5f, 3, 0.6f);
 		CustomProjectile fist = Spawn<CustomProjectile>("Prefabs/Projectiles/Fist", p, Vector3.right);
@@ -197,7 +184,7 @@ public class WeaponRules : GameTest {
 
 	[Fact]
 	public void BulletsStopAtTheFirstHitUnlessTheyPenetrateWithFadingDamage() {
-		GameObject drone = Host();
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		Vector3 p = new Vector3(0, 0, -90);
 		Health[] line = Line("Gunner", p + Vector3.right * 2, 4, 1);
 		Health[] weak = Line("Gunner", p + Vector3.right * 2 + -Vector3.forward * 2, 4, 1);
@@ -217,7 +204,7 @@ public class WeaponRules : GameTest {
 
 	[Fact]
 	public void TurretFiresOnlyInRangeWhileItHasAmmoAtItsRate() {
-		GameObject drone = Host();
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
 		Health life = drone.GetComponent<Health>();
 		Turret gunner = Enemy("Gunner", drone.transform.position + Vector3.right * 2.6f).GetComponent<Turret>();
 		gunner.target = drone;

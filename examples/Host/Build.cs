@@ -3,6 +3,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Build {
 	public static GameObject Obj(string name, Transform parent = null, string tag = null) {
@@ -31,6 +32,19 @@ public static class Build {
 		if (path != null)
 			Engine.RegisterPrefab(path, go);
 		return go;
+	}
+
+	public static GameObject Hidden(string name, GameObject parent) {
+		GameObject go = Obj(name, parent == null ? null : parent.transform);
+		go.SetActive(false);
+		return go;
+	}
+
+	public static Text Label(string name, GameObject parent, string text = "", bool shown = true) {
+		Text t = Obj(name, parent).AddComponent<Text>();
+		t.text = text;
+		t.enabled = shown;
+		return t;
 	}
 
 	public static T Add<T>(GameObject go) where T : Component {

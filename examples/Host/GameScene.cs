@@ -209,17 +209,4 @@ public static class GameScene {
 		mission.secondaryObj = objective;
 		mission.possibleSpawns = spawns;
 	}
-
-	static Text Label(string name, GameObject parent, string text, bool shown = true) {
-		Text t = Add<Text>(Obj(name, parent));
-		t.text = text;
-		t.enabled = shown;
-		return t;
-	}
-
-	static GameObject Hidden(string name, GameObject parent) {
-		GameObject go = parent == null ? Obj(name) : Obj(name, parent);
-		go.SetActive(false);
-		return go;
-	}
 }

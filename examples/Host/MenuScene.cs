@@ -27,12 +27,12 @@ public static class MenuScene {
 		menu.droneCust = Obj("Drone Customization", root);
 		menu.mainButtons = Obj("Main Buttons", root);
 		InputField nameField = Add<InputField>(Obj("Name Field", menu.mainButtons));
-		menu.playerName = nameField.textComponent = Label(nameField.gameObject, "Name", "");
-		menu.watchAdButton = Label(menu.mainButtons, "Watch Ad", "Watch an ad for lenses").gameObject;
-		menu.lensesText = Label(root, "Lenses", "0");
-		menu.notEnoughLenses = Label(root, "Not Enough Lenses", "Not enough lenses");
-		menu.colorUnlocked = Label(root, "Color Unlocked", "Color unlocked!");
-		menu.costumeUnlocked = Label(root, "Costume Unlocked", "Costume unlocked!");
+		menu.playerName = nameField.textComponent = Label("Name", nameField.gameObject, "");
+		menu.watchAdButton = Label("Watch Ad", menu.mainButtons, "Watch an ad for lenses").gameObject;
+		menu.lensesText = Label("Lenses", root, "0");
+		menu.notEnoughLenses = Label("Not Enough Lenses", root, "Not enough lenses");
+		menu.colorUnlocked = Label("Color Unlocked", root, "Color unlocked!");
+		menu.costumeUnlocked = Label("Costume Unlocked", root, "Costume unlocked!");
 		menu.notEnoughLenses.enabled = menu.colorUnlocked.enabled = menu.costumeUnlocked.enabled = false;
 		menu.hasAllColors = Panel(root, "Has All Colors", "You have every color");
 		menu.hasAllCostumes = Panel(root, "Has All Costumes", "You have every costume");
@@ -40,36 +40,36 @@ public static class MenuScene {
 		menu.tutorial = Panel(root, "Tutorial", "Tutorial");
 		GameObject code = Obj("Code Field", root);
 		menu.specialCode = Add<InputField>(code);
-		menu.specialCode.textComponent = Label(code, "Code", "");
+		menu.specialCode.textComponent = Label("Code", code, "");
 		code.SetActive(false);
 
 		// The credits: child 0 the title, then pages 1 to 7, the first one shown.
 		menu.credits = Obj("Credits", root).transform;
 		for (int i = 0; i < 8; i++)
-			Label(menu.credits.gameObject, "Page " + i, i == 0 ? "Credits" : "Credits page " + i).enabled = i < 2;
+			Label("Page " + i, menu.credits.gameObject, i == 0 ? "Credits" : "Credits page " + i).enabled = i < 2;
 		menu.credits.gameObject.SetActive(false);
 
 		// The host options, each dropdown holding the label it writes.
 		GameObject options = menu.hostOptions = Obj("Host Options", root);
-		menu.gModeText = Label(options, "Game Mode", "");
-		menu.gunText = Label(options, "Gun System", "");
-		menu.scoreText = Label(options, "Score To Win", "");
-		menu.livesText = Label(options, "Lives", "");
-		menu.teamsText = Label(options, "Teams", "");
-		menu.ammoText = Label(options, "Infinite Ammo", "");
+		menu.gModeText = Label("Game Mode", options, "");
+		menu.gunText = Label("Gun System", options, "");
+		menu.scoreText = Label("Score To Win", options, "");
+		menu.livesText = Label("Lives", options, "");
+		menu.teamsText = Label("Teams", options, "");
+		menu.ammoText = Label("Infinite Ammo", options, "");
 		menu.swarmDescription = Panel(options, "Swarm Description", "Survive the waves together");
 		menu.mapDropdown = Obj("Map Dropdown", options);
-		menu.mapText = Label(menu.mapDropdown, "Map", "Garden");
+		menu.mapText = Label("Map", menu.mapDropdown, "Garden");
 		menu.gunDropdown = Obj("Start Gun Dropdown", options);
-		menu.startGun = Label(menu.gunDropdown, "Start Gun", "Pistol");
+		menu.startGun = Label("Start Gun", menu.gunDropdown, "Pistol");
 		menu.maxHpDropdown = Obj("Max Health Dropdown", options);
-		menu.maxHp = Label(menu.maxHpDropdown, "Max Health", "Max Health : 100");
+		menu.maxHp = Label("Max Health", menu.maxHpDropdown, "Max Health : 100");
 		menu.speedDropdown = Obj("Top Speed Dropdown", options);
-		menu.topSp = Label(menu.speedDropdown, "Top Speed", "Top Speed : 0");
+		menu.topSp = Label("Top Speed", menu.speedDropdown, "Top Speed : 0");
 		menu.accelerDropDown = Obj("Acceleration Dropdown", options);
-		menu.accel = Label(menu.accelerDropDown, "Acceleration", "Acceleration : 0");
+		menu.accel = Label("Acceleration", menu.accelerDropDown, "Acceleration : 0");
 		menu.numOfBotsDropDown = Obj("Bots Dropdown", options);
-		menu.numOfBots = Label(menu.numOfBotsDropDown, "Bots", "# of Bots : 0");
+		menu.numOfBots = Label("Bots", menu.numOfBotsDropDown, "# of Bots : 0");
 		menu.modifiers = Obj("Modifiers", options);
 		menu.botDifficulty = Add<Slider>(Obj("Bot Difficulty", options));
 		menu.botDifficulty.value = 1f;
@@ -91,14 +91,8 @@ public static class MenuScene {
 		return costumes;
 	}
 
-	static Text Label(GameObject parent, string name, string text) {
-		Text t = Add<Text>(Obj(name, parent));
-		t.text = text;
-		return t;
-	}
-
 	static GameObject Panel(GameObject parent, string name, string text) {
-		GameObject panel = Label(parent, name, text).gameObject;
+		GameObject panel = Label(name, parent, text).gameObject;
 		panel.SetActive(false);
 		return panel;
 	}

@@ -80,12 +80,12 @@ public static class Prefabs {
 
 		GameObject hud = Build.Obj("HUD", p);
 		Build.Add<Canvas>(hud);
-		combat.ammoText = Label("Ammo", hud);
-		health.livesText = Label("Lives", hud);
-		stats.statsPage = Hidden("Stats Page", hud);
-		movement.joystick = Hidden("Joystick", hud);
-		Hidden("Target", p);
-		Hidden("Objective", p);
+		combat.ammoText = Build.Label("Ammo", hud);
+		health.livesText = Build.Label("Lives", hud);
+		stats.statsPage = Build.Hidden("Stats Page", hud);
+		movement.joystick = Build.Hidden("Joystick", hud);
+		Build.Hidden("Target", p);
+		Build.Hidden("Objective", p);
 		return p;
 	}
 
@@ -102,7 +102,7 @@ public static class Prefabs {
 		ai.body = Drone(b, health);
 		ai.nameTag = health.playerName;
 		ai.costumes = b.transform.Find("Costumes").gameObject;
-		health.livesText = Label("Lives", b);
+		health.livesText = Build.Label("Lives", b);
 		health.livesText.enabled = false;
 		MeshRenderer[] bodies = Bodies(b);
 		ai.core = bodies[0];
@@ -126,16 +126,16 @@ public static class Prefabs {
 		body.constraints = RigidbodyConstraints.FreezePositionY;
 		Build.Sphere(d, 0.25f);
 		Build.Add<AudioSource>(d);
-		Build.Add<Camera>(Hidden("Win Camera", d));
+		Build.Add<Camera>(Build.Hidden("Win Camera", d));
 
 		// One hidden costume per name the menu's list holds.
 		GameObject costumes = Build.Obj("Costumes", d);
 		FieldInfo list = typeof(MainMenu).GetField("costumeList", BindingFlags.Instance | BindingFlags.NonPublic);
 		foreach (string costume in ((string)list.GetValue(Activator.CreateInstance(typeof(MainMenu), true))).Split(','))
-			Hidden(costume, costumes);
+			Build.Hidden(costume, costumes);
 		GameObject tag = Build.Obj("Name Tag", d);
 		Build.Add<Canvas>(tag);
-		health.playerName = Label("Name", tag);
+		health.playerName = Build.Label("Name", tag);
 		return body;
 	}
 
@@ -160,9 +160,9 @@ public static class Prefabs {
 	// One hidden model per gun; the beam guns hold their effect as child 0.
 	static GameObject Guns(GameObject holder, string[] names) {
 		foreach (string name in names) {
-			GameObject gun = Hidden(name, holder);
+			GameObject gun = Build.Hidden(name, holder);
 			if (name == "Lightning Gun")
-				Hidden("Lightning", gun);
+				Build.Hidden("Lightning", gun);
 			else if (name == "Flamethrower" || name == "Fusion Pump" || name == "Hydrant")
 				Build.Add<ParticleSystem>(Build.Obj("Particles", gun));
 		}
@@ -266,7 +266,7 @@ public static class Prefabs {
 		Gun gun = Build.Add<Gun>(drop);
 		Guns(Build.Obj("Models", drop), Array.FindAll(guns, g => g != "DodgeFist" && g != "DroneBall" && g != "DBShaka"));
 		gun.display = Build.Add<Canvas>(Build.Obj("Display", drop));
-		gun.gunName = Label("Name", gun.display.gameObject);
+		gun.gunName = Build.Label("Name", gun.display.gameObject);
 
 		GameObject p = Pickup("PowerUp", "Prefabs/PowerUp", "PowerUp");
 		PowerUp powerUp = Build.Add<PowerUp>(p);
@@ -275,7 +275,7 @@ public static class Prefabs {
 			Build.Add<MeshRenderer>(Build.Obj(type, models)).enabled = false;
 		powerUp.ammoBox = models.transform.Find("Ammo").gameObject;
 		powerUp.display = Build.Add<Canvas>(Build.Obj("Display", p));
-		powerUp.label = Label("Label", powerUp.display.gameObject);
+		powerUp.label = Build.Label("Label", powerUp.display.gameObject);
 	}
 
 	static GameObject Pickup(string name, string path, string tag) {
@@ -369,13 +369,5 @@ public static class Prefabs {
 		t.missileRange = 5;
 		t.missileRate = 4;
 		return t;
-	}
-
-	static Text Label(string name, GameObject parent) { return Build.Add<Text>(Build.Obj(name, parent)); }
-
-	static GameObject Hidden(string name, GameObject parent) {
-		GameObject go = Build.Obj(name, parent);
-		go.SetActive(false);
-		return go;
 	}
 }
