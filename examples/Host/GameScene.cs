@@ -188,15 +188,15 @@ public static class GameScene {
 		spawner.enabled = false;
 	}
 
-	// World's Garden and its three mission zones; a Capture brings the package back to the drop
-	// off by the spawns. Defend sends some enemies at the beacon, which has no Health to strike,
-	// so it spawns gunners only.
+	// World's Garden and its three mission zones: Capture brings the package back to the drop off
+	// by the spawns, Hold keeps the drone in its zone, and Defend, whose beacon has no Health for
+	// enemies to strike, spawns gunners only.
 	static void Missions(GameObject world) {
 		GameObject garden = At(Obj("Garden", world), 0, 0, 0);
 		GameObject dropOff = At(Obj("Drop Off", garden), 0, 0, -3);
 		GameObject beacon = At(Obj("Beacon", garden), -15, 0, 2);
 		Zone(garden, 0, "Capture", 1, 0, 15, dropOff, Prefabs.package, Prefabs.enemies[0], Prefabs.enemies[1]);
-		Zone(garden, 1, "Survival", 5, 15, 0, null, Prefabs.enemies[0], Prefabs.enemies[1]);
+		Zone(garden, 1, "Hold", 5, 15, 0, null, Prefabs.enemies[0], Prefabs.enemies[1]);
 		Zone(garden, 2, "Defend", 5, -15, 0, beacon, Prefabs.enemies[1]);
 	}
 
