@@ -32,10 +32,9 @@ namespace UnityEngine {
 		public void Stop() { }
 	}
 
+	// Nothing is animated here.
 	public class Animator : Behaviour {
-		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-
-		public void SetBool(string name, bool value) { bools[name] = value; }
+		public void SetBool(string name, bool value) { }
 	}
 
 	public class AudioSource : Behaviour {
