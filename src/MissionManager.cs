@@ -279,7 +279,7 @@ public class MissionManager : NetworkBehaviour {
 		// Delivery counts only within 1 unit of the objective; it is checked once a second until
 		// then.
 		if (Vector3.Distance (transform.position, objective.transform.position) < 1f) {
-			score++;
+			Objective (objectiveType, null);
 			RpcSetStarted (false);
 			NetworkServer.Destroy(heldItem);
 		} else if (objectiveType == "Capture") {

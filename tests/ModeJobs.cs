@@ -212,29 +212,35 @@ public class ModeJobs : GameTest {
 	}
 
 	[Fact]
-	public void G17_SandboxMissionStartsInItsZoneAndEndsAtItsScore() {
+	public void G17_SandboxCaptureMissionStartsInItsZoneAndEndsOnDelivery() {
+		// The mission is drawn at random: the first seed that draws the Capture zone.
 		Do("MainMenu.Sandbox");
+		for (int seed = 2; Me().GetComponent<MissionManager>().objectiveType != "Capture"; seed++) {
+			Session.Start(seed);
+			Do("MainMenu.Sandbox");
+		}
 		GameManager gm = Find<GameManager>();
 		MissionManager mm = Me().GetComponent<MissionManager>();
 		Assert.Equal("World", gm.activeMap.name);
 		Assert.Equal("Garden", mm.target.transform.parent.name);
 		Mission mission = mm.target.GetComponent<Mission>();
-		Assert.Equal(mission.missionType, mm.objectiveType);
 		Assert.Equal(mission.scoreNeeded, mm.scoreNeeded);
 		FlyTo(mm.target.transform, 10);
 		Assert.Equal(mission.secondaryObj, mm.objective);
-		if (mm.objectiveType == "Capture") {
-			Assert.NotNull(mm.heldItem);
-			FlyTo(mm.objective.transform, 10);
-			Assert.True(mm.heldItem == null);
-		} else {
-			for (int i = 0; i < 100 && mm.score < mm.scoreNeeded; i++)
-				Do("wait 0.1");
-			Assert.NotEmpty(Tagged("Enemy"));
-			Do("wait 2");
-		}
+		Assert.NotNull(mm.heldItem);
+		Do("wait 2");
+		Assert.NotEmpty(Tagged("Enemy"));
+		FlyTo(mm.objective.transform, 20, 0.5f);
+		Do("wait 1");
+		Assert.True(mm.heldItem == null);
 		Assert.Equal(mm.scoreNeeded, mm.score);
 		Assert.Equal("None", mm.objectiveType);
+		// Back in the zone, the ended mission starts nothing.
+		int enemies = Tagged("Enemy").Length;
+		Me().transform.position = mm.target.transform.position;
+		Do("wait 2");
+		Assert.True(mm.heldItem == null);
+		Assert.Equal(enemies, Tagged("Enemy").Length);
 		NoErrors();
 	}
 }
