@@ -159,12 +159,13 @@ namespace UnityEngine {
 			return World.colliders.FindAll(c => c.Usable);
 		}
 
-		// Every hit along the ray, nearest first; a collider that holds the start is skipped.
+		// Every hit along the ray, nearest first; triggers and a collider that holds the start are
+		// skipped.
 		static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float radius, float maxDistance) {
 			Vector3 dir = direction.normalized;
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in All()) {
-				if (c.Holds(origin))
+				if (c.isTrigger || c.Holds(origin))
 					continue;
 				float t = c.Cast(origin, dir, radius);
 				if (t >= 0 && t <= maxDistance) {

@@ -71,6 +71,9 @@ public class MatchJobs : GameTest {
 		GameManager gm = Find<GameManager>();
 		Assert.Equal("Choose your Teams", gm.startGameButtonText.text);
 		Assert.False(gm.startGameButtonText.transform.parent.GetComponent<Button>().enabled);
+		Assert.Equal("GameManager.StartGame: the button is disabled", Do("GameManager.StartGame"));
+		Assert.False(gm.inProgress);
+		Assert.Empty(Bots());
 		Do("GameManager.JoinTeam Blue");
 		Assert.Equal("Blue", drone.GetComponent<Health>().teamColor);
 		Assert.InRange(Vector3.Distance(drone.transform.position, gm.blueSpawn.transform.position), 0, 1.5f);
@@ -190,6 +193,15 @@ public class MatchJobs : GameTest {
 		Assert.Contains(bot.GetComponent<AIPlayer>().strategy, new[] { "Charge", "Snipe", "Maneuver", "Stalk" });
 		Assert.True(me.health < 100);
 		Assert.Equal(0, (100 - me.health) % 12, 3);
+		NoErrors();
+
+		// A bot with only the pistol flies to a gun spawner and takes its gun.
+		Session.Start();
+		Host(1, "set MainMenu.numOfBots # of Bots : 1", "set MainMenu.startGun Pistol", "GameManager.StartGame");
+		Turret turret = Bots()[0].GetComponent<Turret>();
+		for (int i = 0; i < 300 && turret.gunName == "Pistol"; i++)
+			Do("wait 0.1");
+		Assert.Contains(turret.gunName, Engine.Objects.Select(g => g.GetComponent<GunSpawner>()).Where(g => g != null).Select(g => g.gunToSpawn));
 		NoErrors();
 	}
 }

@@ -18,6 +18,12 @@ public static class Session {
 		{ "GameManager.wingmanName", "ChangeWingmanName" }
 	};
 
+	// The clicks that a button carries, and the text whose parent is that button: while it is
+	// disabled, the click does nothing.
+	static readonly Dictionary<string, string> buttons = new Dictionary<string, string> {
+		{ "GameManager.StartGame", "startGameButtonText" }
+	};
+
 	public static void Start(int seed = 1) {
 		Engine.Reset();
 		UnityEngine.Random.InitState(seed);
@@ -88,6 +94,8 @@ public static class Session {
 		MethodInfo m = c.GetType().GetMethods().FirstOrDefault(x => x.Name == parts[1] && x.GetParameters().Length == (arg == null ? 0 : 1));
 		if (m == null)
 			return parts[0] + " has no public " + parts[1] + (arg == null ? "()" : "(argument)");
+		if (buttons.TryGetValue(name, out string label) && !((Component)c.GetType().GetField(label).GetValue(c)).transform.parent.GetComponent<Button>().enabled)
+			return name + ": the button is disabled";
 		try {
 			m.Invoke(c, arg == null ? null : new object[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) });
 		} catch (TargetInvocationException e) {
