@@ -224,6 +224,7 @@ public class ModeJobs : GameTest {
 		Assert.Equal("World", gm.activeMap.name);
 		Assert.Equal("Garden", mm.target.transform.parent.name);
 		Mission mission = mm.target.GetComponent<Mission>();
+		Assert.Equal(mission.missionType, mm.objectiveType);
 		Assert.Equal(mission.scoreNeeded, mm.scoreNeeded);
 		FlyTo(mm.target.transform, 10);
 		Assert.Equal(mission.secondaryObj, mm.objective);
