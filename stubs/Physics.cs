@@ -138,9 +138,12 @@ namespace UnityEngine {
 	}
 
 	public struct RaycastHit {
-		public Collider collider;
+		Collider hitCollider;
 		public Vector3 point;
 		public float distance;
+
+		// As in the engine, a hit names its collider by id, so once that is destroyed it reads null.
+		public Collider collider { get { return hitCollider == null ? null : hitCollider; } set { hitCollider = value; } }
 	}
 
 	public struct ContactPoint {
