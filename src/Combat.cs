@@ -29,6 +29,7 @@ public class Combat : NetworkBehaviour {
 	public int maxAmmo;
 	float nextShot;
 	float nextServerShot;
+	IEnumerator particles;
 	public GameObject projectile;
 	public float fireRate;
 	public float accuracy;
@@ -230,9 +231,15 @@ public class Combat : NetworkBehaviour {
 		switch (gunType) {
 		case "Lightning Gun":
 			// Each beam weapon runs 10 ticks 0.1 * fireRateStat apart, about one second at
-			// fireRateStat 1, matching the one-second effect in ShowParticles.
+			// fireRateStat 1, matching the one-second effect in ShowParticles. With ammo on, each
+			// tick takes one and the beam stops when none is left.
 			for (int i = 0; i < 10; i++) {
-				ammo--;
+				if (usingAmmo) {
+					if (ammo <= 0) {
+						break;
+					}
+					ammo--;
+				}
 				RaycastHit hit;
 				if (Physics.Raycast (allGuns.transform.position + allGuns.transform.forward * 0.2f, allGuns.transform.forward, out hit, 2.5f)) {
 					if (hit.collider.tag == "Player" || hit.collider.tag == "Enemy") {
@@ -244,7 +251,12 @@ public class Combat : NetworkBehaviour {
 			break;
 		case "Flamethrower":
 			for (int i = 0; i < 10; i++) {
-				ammo--;
+				if (usingAmmo) {
+					if (ammo <= 0) {
+						break;
+					}
+					ammo--;
+				}
 				RaycastHit hit;
 				if (Physics.Raycast (allGuns.transform.position + allGuns.transform.forward * 0.2f, allGuns.transform.forward, out hit, 3f)) {
 					if (hit.collider.tag == "Player" || hit.collider.tag == "Enemy") {
@@ -256,7 +268,12 @@ public class Combat : NetworkBehaviour {
 			break;
 		case "Fusion Pump":
 			for (int i = 0; i < 10; i++) {
-				ammo--;
+				if (usingAmmo) {
+					if (ammo <= 0) {
+						break;
+					}
+					ammo--;
+				}
 				RaycastHit hit;
 				if (Physics.Raycast (allGuns.transform.position + allGuns.transform.forward * 0.2f, allGuns.transform.forward, out hit, 4f)) {
 					if (hit.collider.tag == "Player" || hit.collider.tag == "Enemy") {
@@ -268,7 +285,12 @@ public class Combat : NetworkBehaviour {
 			break;
 		case "Hydrant":
 			for (int i = 0; i < 10; i++) {
-				ammo--;
+				if (usingAmmo) {
+					if (ammo <= 0) {
+						break;
+					}
+					ammo--;
+				}
 				RaycastHit hit;
 				if (Physics.Raycast (allGuns.transform.position + allGuns.transform.forward * 0.2f, allGuns.transform.forward, out hit, 3f)) {
 					if (hit.collider.tag == "Player" || hit.collider.tag == "Enemy") {
@@ -292,10 +314,12 @@ public class Combat : NetworkBehaviour {
 	}
 	[ClientRpc]
 	void RpcShowParticles(){
-		// A new call to ShowParticles creates a new enumerator, so this StopCoroutine does not
-		// stop one already running.
-		StopCoroutine (ShowParticles ());
-		StartCoroutine (ShowParticles ());
+		// The running effect stops before the new one starts.
+		if (particles != null) {
+			StopCoroutine (particles);
+		}
+		particles = ShowParticles ();
+		StartCoroutine (particles);
 	}
 	IEnumerator ShowParticles(){
 		switch (gunType) {
@@ -362,15 +386,15 @@ public class Combat : NetworkBehaviour {
 	}
 	IEnumerator FireRaptors(){
 		// Targets are gathered once, in a 4-unit-radius sweep 20 units ahead, and reused for all
-		// four rounds.
+		// four rounds; one destroyed since is skipped.
 		RaycastHit[] hits = Physics.SphereCastAll (allGuns.transform.position, 4f, allGuns.transform.forward, 20f);
 		int count = 0;
 		for (int i = 0; i < 4; i++) {
+			// At most four missiles a round.
+			count=0;
 			foreach (RaycastHit hit in hits) {
-				// count is reset for every hit, so the count < 4 check always passes here.
-				count=0;
 				if (count < 4) {
-					if (hit.collider.tag == "Player" || hit.collider.tag == "Enemy") {
+					if (hit.collider != null && (hit.collider.tag == "Player" || hit.collider.tag == "Enemy")) {
 						// Own drone is skipped; a Neutral shooter may target anyone, others only
 						// drones of another team.
 						if (hit.collider.gameObject != gameObject && (GetComponent<Health> ().teamColor == "Neutral" || hit.collider.GetComponent<Health> ().teamColor != GetComponent<Health> ().teamColor)) {

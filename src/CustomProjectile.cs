@@ -19,6 +19,7 @@ public class CustomProjectile : NetworkBehaviour
     public bool isHoming, doesExplode, outOfFuel, sticksToTarget, isSaw;
     public bool isBallista;
     Quaternion setRot;
+    bool exploding;
 
     public ParticleSystem trail, explosion;
     public AudioSource impact, explode;
@@ -139,9 +140,10 @@ public class CustomProjectile : NetworkBehaviour
         // Every hit halves the damage for the next one, e.g. 20, then 10, then 5.
         damage *= 0.5f;
 
-        if(doesExplode)
+        if(doesExplode && !exploding)
         {
-            // Starts a new explosion on every collision while doesExplode is set.
+            // Only the first collision starts the explosion; later bounces leave it be.
+            exploding = true;
             StartCoroutine(Explode());
         }
     }

@@ -116,6 +116,7 @@ public class Gun : NetworkBehaviour {
 					} else {
 						ammo -= (GunStats.GetMaxAmmo (gunName.text) - p.ammo);
 						p.ammo = GunStats.GetMaxAmmo(gunName.text);
+						p.UpdateAmmo ();
 					}
 				}
 				else {
@@ -137,6 +138,7 @@ public class Gun : NetworkBehaviour {
 					NetworkServer.Destroy (gameObject);
 				}
 				lifeTime = 15f;
+				StopAllCoroutines ();
 				StartCoroutine (Timer ());
 			}
 		} else {
@@ -145,7 +147,8 @@ public class Gun : NetworkBehaviour {
 			player.GetComponent<AIPlayer>().SetGun(gunName.text, ammo);
 			// The turret's -1 means unopened, not empty, so that gun is still dropped here.
 			// Otherwise the drop keeps showing the gun just handed over and ends after its current
-			// lifeTime.
+			// lifeTime from now. Either way a timer already running is replaced.
+			StopAllCoroutines ();
 			if (thisAmmo > 0 || thisAmmo == -1) {
 				SetGun(thisGun);
 				ammo = thisAmmo;

@@ -22,13 +22,13 @@ public class GunSpawner : NetworkBehaviour {
 		if (!isServer) {
 			enabled = false;
 		} else {
-			// In these gun modes the spawner only supplies ammo power-ups. It runs only when the
-			// game manager's usingAmmo is set.
+			// In these gun modes a gun spawner only supplies ammo power-ups. It runs only when the
+			// game manager's usingAmmo is set; a flag spawner always runs.
 			switch (GameObject.FindGameObjectWithTag ("GameManager").GetComponent<GameManager> ().gunMode) {
 			case "Stats":
 			case "Start":
 			case "Random Start":
-				if (!GameObject.FindGameObjectWithTag ("GameManager").GetComponent<GameManager> ().usingAmmo) {
+				if (!GameObject.FindGameObjectWithTag ("GameManager").GetComponent<GameManager> ().usingAmmo && !gunToSpawn.Contains ("Flag")) {
 					enabled = false;
 				}
 				break;

@@ -65,11 +65,12 @@ public class Projectile : NetworkBehaviour {
 
                 if (hit.collider.tag == "Player" || hit.collider.tag == "Enemy")
                 {
-                    // lastTargetStruck is compared here but never set in this class, so a
-                    // penetrating shot can hit the same target on later frames.
+                    // The last target struck is not hurt again while the short ray still touches
+                    // it on later frames.
                     if (hit.collider.gameObject != source && hit.collider.gameObject != lastTargetStruck)
                     {
                         hit.collider.GetComponent<Health>().GetDamaged(damage, source);
+                        lastTargetStruck = hit.collider.gameObject;
 
                         if (canPenetrate)
                         {
@@ -78,6 +79,7 @@ public class Projectile : NetworkBehaviour {
                             // five hits.
                             damage *= .6f;
                             speed *= .9f;
+                            body.velocity = transform.forward * speed;
                             if (damage < 1)
                             {
                                 // The shot is moved below the arena instead of being destroyed so
@@ -113,11 +115,13 @@ public class Projectile : NetworkBehaviour {
                     {
                         Debug.Log(hit.collider);
                         hit.collider.GetComponent<Health>().GetDamaged(damage, source);
+                        lastTargetStruck = hit.collider.gameObject;
 
                         if (canPenetrate)
                         {
                             damage *= .6f;
                             speed *= .9f;
+                            body.velocity = transform.forward * speed;
                             if (damage < 1)
                             {
                                 transform.position = new Vector3(transform.position.x, -50f, transform.position.z);

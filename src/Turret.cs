@@ -56,6 +56,7 @@ public class Turret : NetworkBehaviour
 	public GameObject lightning;
 	public Animator anim;
 	public string gunName;
+	IEnumerator beam, effect;
 
 	void Start()
 	{
@@ -200,14 +201,17 @@ public class Turret : NetworkBehaviour
 				// At most four swarmers are fired per burst.
 				if (count < 4) 
 				{
-					// Enemies are valid targets only when this unit is an AIPlayer.
-					if (hit.collider.tag == "Player" || (hit.collider.tag == "Enemy" && GetComponent<AIPlayer>() != null)) 
+					// Enemies are valid targets only when this unit is an AIPlayer; one destroyed since the
+					// sweep is skipped.
+					if (hit.collider != null && (hit.collider.tag == "Player" || (hit.collider.tag == "Enemy" && GetComponent<AIPlayer>() != null))) 
 					{
 						if (hit.collider.gameObject != gameObject) 
 						{
-							// Only the decrement happens here, with no zero check, so ammo can go
-							// negative and then count as unlimited.
-							ammo--;
+							// A negative ammo count means unlimited; the salvo ends when ammo runs out.
+							if (ammo == 0)
+								yield break;
+							if (ammo > 0)
+								ammo--;
 							count++;
 							var proj = Instantiate (Resources.Load ("Prefabs/Projectiles/Enemy Swarmer", typeof(GameObject)), transform.position + turret.transform.forward * 0.5f, turret.transform.rotation) as GameObject;
 							proj.GetComponent<CustomProjectile> ().source = gameObject;
@@ -313,8 +317,10 @@ public class Turret : NetworkBehaviour
 	[ClientRpc]
 	void RpcShowParticles()
 	{
-		StopCoroutine (ShowParticles ());
-		StartCoroutine (ShowParticles ());
+		if (effect != null)
+			StopCoroutine (effect);
+		effect = ShowParticles ();
+		StartCoroutine (effect);
 	}
 
 	IEnumerator ShowParticles()
@@ -403,8 +409,11 @@ public class Turret : NetworkBehaviour
 
 		if (isParticle) 
 		{
-			StopCoroutine (ActivateParticles ());
-			StartCoroutine (ActivateParticles ());
+			// The running beam stops before the next one starts.
+			if (beam != null)
+				StopCoroutine (beam);
+			beam = ActivateParticles ();
+			StartCoroutine (beam);
 		}
 		else 
 		{

@@ -68,6 +68,12 @@ public class WeaponRules : GameTest {
 		Do("Gun.PickupGun");
 		Assert.Equal(("Shotgun", "Ammo: 7/75"), (c.gunType, c.ammoText.text));
 		Assert.True(drop == null);
+
+		// Loot swapped late in its 30 s stays 15 s from the swap.
+		drop = Drop("Sniper Rifle", drone.transform.position);
+		drop.StartTimer();
+		Do("wait 20", "Gun.PickupGun", "wait 14.8");
+		Assert.True(drop != null);
 		NoErrors();
 	}
 
@@ -122,6 +128,11 @@ public class WeaponRules : GameTest {
 		Assert.Equal(new[] { "Ammo", "Ammo", "Ammo", "Ammo" }, Rehost("MainMenu.ChangeGunSystem"));
 		Assert.Equal(new[] { "none", "none", "none", "none" }, Rehost("MainMenu.UseAmmo"));
 		Assert.Equal(("Start", false), (Find<GameManager>().gunMode, Find<GameManager>().usingAmmo));
+
+		// The flag spawners of Capture The Flag run in any gun mode.
+		Do("GameManager.ReturnToMenu", "GameManager.ConfirmedToMenu", "wait 1.2");
+		Host(2, "MainMenu.UseAmmo");
+		Assert.Equal(("Start", false, 2), (Find<GameManager>().gunMode, Find<GameManager>().usingAmmo, Tagged("Flag").Length));
 		NoErrors();
 	}
 
@@ -179,6 +190,15 @@ public class WeaponRules : GameTest {
 		Assert.Equal((40f, target.transform), (target.health, bolt.transform.parent));
 		Do("wait 1");
 		Assert.Equal(10f, target.health);
+
+		// One that touched a wall on its way goes off once, a second after that touch.
+		Vector3 r = q + -Vector3.forward * 10;
+		new GameObject("Wall").AddComponent<BoxCollider>().transform.position = r + Vector3.right * 2;
+		Health behind = Enemy("Gunner", r + Vector3.right * 4);
+		bolt = Spawn<CustomProjectile>("Prefabs/Projectiles/Ballista", r, Vector3.right);
+		bolt.source = drone;
+		Do("wait 2");
+		Assert.Equal((20f, behind.transform), (behind.health, bolt.transform.parent));
 		NoErrors();
 	}
 
@@ -189,8 +209,10 @@ public class WeaponRules : GameTest {
 		Health[] line = Line("Gunner", p + Vector3.right * 2, 4, 1);
 		Health[] weak = Line("Gunner", p + Vector3.right * 2 + -Vector3.forward * 2, 4, 1);
 		Health[] plain = Line("Gunner", p + Vector3.right * 2 + -Vector3.forward * 4, 2, 1);
+		// Its ray touches this one on two frames.
+		Health twice = Enemy("Gunner", p + Vector3.right * 1.2f + -Vector3.forward * 6);
 		Do("wait 0.02");
-		foreach (var (shot, z, damage) in new[] { ("Sniper", 0f, 50f), ("Sniper", 2f, 2f), ("Pistol", 4f, 15f) }) {
+		foreach (var (shot, z, damage) in new[] { ("Sniper", 0f, 50f), ("Sniper", 2f, 2f), ("Pistol", 4f, 15f), ("Sniper", 6f, 50f) }) {
 			Projectile b = Spawn<Projectile>("Prefabs/Projectiles/" + shot, p + -Vector3.forward * z, Vector3.right);
 			b.source = drone;
 			b.damage = damage;
@@ -199,6 +221,7 @@ public class WeaponRules : GameTest {
 		Assert.Equal(new[] { 10f, 30f, 42f, 49.2f }, Healths(line));
 		Assert.Equal(new[] { 58f, 58.8f, 60f, 60f }, Healths(weak));
 		Assert.Equal(new[] { 45f, 60f }, Healths(plain));
+		Assert.Equal(10f, twice.health);
 		NoErrors();
 	}
 
@@ -235,6 +258,28 @@ public class WeaponRules : GameTest {
 		Assert.Equal(60f, life.health);
 		Assert.Equal(37.5f, zombie.health);
 		Assert.True(bomber == null);
+		NoErrors();
+	}
+
+	[Fact]
+	public void RaptorVolleysOutliveAKilledTargetAndStopWhenAmmoRunsOut() {
+		GameObject drone = Host(1, "set MainMenu.startGun Raptor Pods", "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
+		Vector3 ahead = drone.transform.position + Vector3.forward * 6;
+		Health bomber = Enemy("Bomber", ahead), gunner = Enemy("Gunner", ahead + Vector3.right);
+		Do(Aim(ahead), "fire on", "wait 0.1", "fire off", "wait 3");
+		Assert.True(bomber == null);
+		Assert.Equal("Ammo: 54/60", drone.GetComponent<Combat>().ammoText.text);
+		NoErrors();
+
+		// A turret's volley ends with its last missile.
+		Turret t = Enemy("Gunner", drone.transform.position + -Vector3.forward * 3.5f).GetComponent<Turret>();
+		t.fireRange = 0;
+		t.missile = "Raptor";
+		t.missileRange = t.misBurst = 4;
+		t.ammo = 2;
+		t.target = drone;
+		Do("wait 3");
+		Assert.Equal(0, t.ammo);
 		NoErrors();
 	}
 }
