@@ -42,8 +42,9 @@ public class DroneBall : NetworkBehaviour
             // A projectile hit credits the player who fired it.
             lastHitter = collision.collider.GetComponent<CustomProjectile>().source;
         }
-        else if(collision.collider.tag=="Net")
+        else if(collision.collider.tag=="Net" && isServer)
         {
+            // Only the server, where manager is found, scores and resets.
             // A net named "Blue" scores for Blue; any other net scores for Red.
             if (collision.collider.name == "Blue")
             {

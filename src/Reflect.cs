@@ -7,7 +7,7 @@ public class Reflect : MonoBehaviour {
         {
             ContactPoint contact = collision.contacts[0];
             // The push is scaled by the ball's current speed, so faster balls bounce off harder.
-            GetComponent<Rigidbody>().AddForce(transform.position - (contact.point * GetComponent<Rigidbody>().velocity.magnitude), ForceMode.Impulse);
+            GetComponent<Rigidbody>().AddForce((transform.position - contact.point) * GetComponent<Rigidbody>().velocity.magnitude, ForceMode.Impulse);
 
         }
     }
