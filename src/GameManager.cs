@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -95,7 +96,7 @@ public class GameManager : NetworkBehaviour
             maxHP = int.Parse(rules[9]);
 
             aiCount = int.Parse(rules[10]);
-            aiDifficulty = float.Parse(rules[11]);
+            aiDifficulty = float.Parse(rules[11], CultureInfo.InvariantCulture);
             aiKills = new int[aiCount];
             aiPoints = new int[aiCount];
             for (int i = 0; i < aiKills.Length; i++) { aiKills[i] = 0; aiPoints[i] = 0; }
@@ -432,8 +433,8 @@ public class GameManager : NetworkBehaviour
             else if (gamemode == "Drone Ball") scoreText.text = "Scores : " + points;
             else scoreText.text = "Kills : " + kills;
 
-            // Set up the ending conditions and check every 2 seconds.
-            if (isServer && lives > 0)
+            // Set up the ending conditions once, as the host's own drone joins, and check every 2 seconds.
+            if (isServer && lives > 0 && player.GetComponent<NetworkIdentity>().isLocalPlayer)
             {
                 if (gamemode == "Elimination" || gamemode == "King Of The Hill" || gamemode == "Capture The Flag")
                 {
@@ -564,7 +565,7 @@ public class GameManager : NetworkBehaviour
                 {
                     blue++;
                     if (source.GetComponent<Health>().teamColor == "Blue") RpcAddPoints(source, 1);
-                    if (blue >= scoreToWin) RpcWin(gameObject, "Blue");
+                    if (blue >= scoreToWin) RpcWin(source, "Blue");
                 }
                 else if (type == "Red")
                 {
@@ -677,10 +678,12 @@ public class GameManager : NetworkBehaviour
     [ClientRpc]
     void RpcWin(GameObject player, string color)
     {
+        // A win ends the game, so the checks that run while it is in progress fire no more wins.
+        inProgress = false;
         winnerText.SetActive(true);
         GameObject _player = null;
 
-        if (!teams)
+        if (!teams && player != null)
         {
             playerWins.text = player.GetComponent<Health>().playerName.text + " Wins !";
         }
@@ -734,7 +737,7 @@ public class GameManager : NetworkBehaviour
                     break;
             }
         }
-        else
+        else if (winner != null)
         {
             playerWins.text = winner.GetComponent<Health>().playName + "\nW ins !";
             playerWins.enabled = true;
@@ -834,8 +837,9 @@ public class GameManager : NetworkBehaviour
             }
         }
 
-        // Streak based win conditions
-        if (survivorsRemain)
+        // Streak based win conditions, counted only while the game is in progress.
+        if (!inProgress) StartCoroutine(SurvivalTimer());
+        else if (survivorsRemain)
         {
             red += 5;
             if (red >= scoreToWin) RpcWin(gameObject, "Red");
@@ -1039,7 +1043,6 @@ public class GameManager : NetworkBehaviour
 
                 if (survivorsExist)
                 {
-                    red++;
                     if (red >= scoreToWin)
                     {
                         RpcWin(gameObject, "Red");
@@ -1109,7 +1112,7 @@ public class GameManager : NetworkBehaviour
                     if (!team)
                     {
                         RpcSetInProgress(false);
-                        StartCoroutine(BackToMenu(gameObject, null, "Blue"));
+                        RpcWin(gameObject, "Blue");
                     }
                 }
             }

@@ -110,7 +110,7 @@ public class ModeJobs : GameTest {
 		Do("wait 10");
 		Assert.InRange(gm.red, 10, 29);
 		Assert.False(gm.redWins.enabled);
-		Do("wait 14");
+		Do("wait 20");
 		Assert.True(gm.red >= 30);
 		Assert.True(gm.redWins.enabled);
 		Assert.Equal("Survivors win", gm.redWins.text);

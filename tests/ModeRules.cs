@@ -115,6 +115,45 @@ public class ModeRules : GameTest {
 		NoErrors();
 	}
 
+	[Fact]
+	public void Infected_SurvivorsScoreFiveEveryFiveSecondsOnceTheGameStarts() {
+		Host("Ace", 5, "set MainMenu.numOfBots # of Bots : 1");
+		GameManager gm = Find<GameManager>();
+		Do("wait 12");
+		Assert.Equal(0, gm.red);
+		Do("GameManager.StartGame", "wait 9");
+		Assert.InRange(gm.red, 5, 10);
+		Assert.Equal(0, gm.red % 5);
+		NoErrors();
+	}
+
+	[Fact]
+	public void DroneBall_AClientLeavesTheGoalToTheServerAndTheStadiumPushesTheBallBack() {
+		Do("MainMenu.JoinGame");
+		GameManager gm = Find<GameManager>();
+		gm.arena.SetActive(true);
+		gm.droneBall.SetActive(true);
+		gm.droneBall.GetComponent<Rigidbody>().velocity = new Vector3(20, 0, 0);
+		Do("wait 1.5");
+		Assert.True(gm.droneBall.transform.position.x > 15);
+		NoErrors();
+
+		// Far from the origin, the stadium's push slows a ball that runs into it.
+		GameObject ball = new GameObject("Ball");
+		ball.AddComponent<SphereCollider>().radius = 0.5f;
+		Rigidbody body = ball.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		ball.AddComponent<Reflect>();
+		ball.transform.position = new Vector3(-100, 0, 0);
+		body.velocity = new Vector3(5, 0, 0);
+		GameObject stadium = new GameObject("stadium");
+		stadium.AddComponent<BoxCollider>().size = new Vector3(1, 2, 20);
+		stadium.transform.position = new Vector3(-98, 0, 0);
+		Do("wait 0.5");
+		Assert.InRange(body.velocity.x, 0f, 4f);
+		NoErrors();
+	}
+
 	// A bot parked on a spot, out of the fight.
 	static void Park(GameObject bot, Vector3 at) {
 		bot.GetComponent<AIPlayer>().enabled = false;
