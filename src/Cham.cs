@@ -19,11 +19,12 @@ public class Cham : NetworkBehaviour
 		if (isServer) 
 		{
 	
+			float z = Mathf.Abs(transform.localPosition.z);
 			controller.Move (transform.right * Time.deltaTime * direction);
 
-			// Direction flips once local z passes 7 on either side, so the target moves back and
-			// forth.
-			if (Mathf.Abs(transform.localPosition.z) > 7f) {
+			// Direction flips once local z passes 7 on either side while moving outwards, so the
+			// target moves back and forth.
+			if (Mathf.Abs(transform.localPosition.z) > 7f && Mathf.Abs(transform.localPosition.z) > z) {
 				direction = direction * -1;
 			}
 		} else

@@ -15,6 +15,7 @@ public class Flag : NetworkBehaviour
     public GameObject capPoint;
     public GameObject targetPointer, objectivePointer;
     bool captured;
+    IEnumerator reset;
 
     // Update is called once per frame
     void Update()
@@ -102,7 +103,7 @@ public class Flag : NetworkBehaviour
                 if (t.tag == "CapturePoint" && t.name==flagColor)
                     capPoint = t.gameObject;
         }
-        else if (Vector3.Distance(transform.position, capPoint.transform.position) < 1 && !captured)
+        else if (transform.parent != null && Vector3.Distance(transform.position, capPoint.transform.position) < 1 && !captured)
         {
             if (isServer)
                 GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>().Objective("Capture", 1, transform.parent.gameObject);
@@ -152,7 +153,11 @@ public class Flag : NetworkBehaviour
 
     public void FlagDropped()
     {
-        StartCoroutine(FlagReset());
+        // A new drop starts a new 20 s window.
+        if (reset != null)
+            StopCoroutine(reset);
+        reset = FlagReset();
+        StartCoroutine(reset);
     }
     IEnumerator FlagReset()
     {

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.Networking.NetworkSystem;
 using UnityEngine.Advertisements;
 
@@ -163,7 +164,7 @@ public class MainMenu : MonoBehaviour {
 				ammoText.text = "Infinite Ammo : On";
 			maxHp.text = "Max Health : " + (100 + 25 * int.Parse(results[9]));
 			numOfBots.text = "# of Bots : " + int.Parse(results[10]);
-			botDifficulty.value = float.Parse(results[11]);
+			botDifficulty.value = float.Parse(results[11], CultureInfo.InvariantCulture);
 		}
 
 		lensesText.text = "" + PlayerPrefs.GetInt("Lenses");
@@ -247,7 +248,7 @@ public class MainMenu : MonoBehaviour {
 		// gunmode, 4 teams, 5 start gun, 6 speed, 7 accel, 8 usingAmmo, 9 health step, 10 bots, 11
 		// difficulty. No field may contain a comma, or every later index shifts.
 		PlayerPrefs.SetString("Rules", mapText.text + "," + ScoreToWin.ToString() + "," + lives.ToString() + "," + gunmode + "," + teams.ToString() + "," + startGun.text
-			+ "," + tS + "," + aC + "," + usingAmmo + "," + mH + "," + nOB + "," + s);
+			+ "," + tS + "," + aC + "," + usingAmmo + "," + mH + "," + nOB + "," + s.ToString(CultureInfo.InvariantCulture));
 		results = (PlayerPrefs.GetString("Rules").Split(',') as string[]);
 		if (!string.IsNullOrEmpty(playerName.text)) {
 			PlayerPrefs.SetString("Name", playerName.text);

@@ -270,10 +270,11 @@ public class MissionManager : NetworkBehaviour {
 	}
 
 	IEnumerator Capture () {
-		// With only one spawn entry this range is empty, and Random.Range then returns 1, which is
-		// out of bounds.
-		int rand = Random.Range (1, missionSpawns.Length);
-		SpawnThis (missionSpawns[rand], 5f);
+		// Spawns come from the entries after the carried item, when there are any.
+		if (missionSpawns.Length > 1) {
+			int rand = Random.Range (1, missionSpawns.Length);
+			SpawnThis (missionSpawns[rand], 5f);
+		}
 		yield return new WaitForSeconds (1f);
 
 		// Delivery counts only within 1 unit of the objective; it is checked once a second until
