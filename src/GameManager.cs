@@ -1211,7 +1211,7 @@ public class GameManager : NetworkBehaviour
                         foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player"))
                         {
                             if (player.GetComponent<NetworkIdentity>().connectionToClient == conn)
-                                CmdActivateWingman(player);
+                                ActivateWingman(player);
                         }
                     }
                 }
@@ -1435,12 +1435,12 @@ public class GameManager : NetworkBehaviour
 
             wingmanName.gameObject.SetActive(true);
             hire.SetActive(false);
-            CmdActivateWingman(player);
+            player.GetComponent<Stats>().CmdActivateWingman();
         }
     }
 
-    [Command]
-    void CmdActivateWingman(GameObject player)
+    [Server]
+    public void ActivateWingman(GameObject player)
     {
         GameObject x = Instantiate(aiPrefab, Vector3.zero, Quaternion.identity);
         NetworkServer.Spawn(x);
@@ -1480,13 +1480,13 @@ public class GameManager : NetworkBehaviour
         {
             if (x.GetComponent<NetworkIdentity>().isLocalPlayer)
             {
-                CmdChangeWingmanName(x, wingmanName.text);
+                x.GetComponent<Stats>().CmdChangeWingmanName(wingmanName.text);
             }
         }
     }
 
-    [Command]
-    void CmdChangeWingmanName(GameObject player, string newName)
+    [Server]
+    public void SetWingmanName(GameObject player, string newName)
     {
         foreach (GameObject ai in GameObject.FindGameObjectsWithTag("Player"))
         {

@@ -203,6 +203,17 @@ public class Stats : NetworkBehaviour {
 		GameObject.FindGameObjectWithTag ("GameManager").GetComponent<GameManager> ().Win (gameObject);
 	}
 
+	// The wingman is hired and named through the player's own drone, the object its client may send commands from
+	[Command]
+	public void CmdActivateWingman() {
+		GameObject.FindGameObjectWithTag ("GameManager").GetComponent<GameManager> ().ActivateWingman (gameObject);
+	}
+
+	[Command]
+	public void CmdChangeWingmanName(string newName) {
+		GameObject.FindGameObjectWithTag ("GameManager").GetComponent<GameManager> ().SetWingmanName (gameObject, newName);
+	}
+
 	/// <summary>
 	/// Shows this drone's color and costume on every client, e.g. the team color JoinTeam forces.
 	/// </summary>
