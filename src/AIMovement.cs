@@ -122,9 +122,9 @@ public class AIMovement : NetworkBehaviour
             transform.LookAt(dest);
             if (flyer)
             {
-                // Move applies no gravity and is per frame, hence the 0.1 scale; speed 0.3 moves
-                // 0.03 units per frame times speedMod.
-                controller.Move(transform.forward * (speed * 0.1f) * health.speedMod);
+                // Move applies no gravity and moves at once, so the step is scaled by the frame
+                // time; speed 0.3 moves 1.5 units a second (0.03 per 0.02 s frame) times speedMod.
+                controller.Move(transform.forward * (speed * 5f * Time.deltaTime) * health.speedMod);
             }
             else
             {
@@ -214,9 +214,9 @@ public class AIMovement : NetworkBehaviour
                     dest.y = 0;
                 }
             }
-            // restart the wander coroutine
-            StartCoroutine(AggroWander());
         }
+        // restart the wander coroutine
+        StartCoroutine(AggroWander());
     }
 
     // for when something launches the zombie

@@ -133,6 +133,7 @@ public class AIPlayer : NetworkBehaviour {
 
 	[ClientRpc]
 	void RpcCustomize(string newColor, string newCostume) {
+		transform.Find ("Costumes").Find (costume).gameObject.SetActive (false);
 		color = newColor;
 		costume = newCostume;
 		core.material = Resources.Load("Colors/"+color) as Material;
@@ -262,11 +263,11 @@ public class AIPlayer : NetworkBehaviour {
 
 	// Run!
 	void Flee() {
-		if (primaryStrategy == "Capture" && target.tag == "Flag") {
+		if (primaryStrategy == "Capture" && target != null && target.tag == "Flag") {
 			target = ClosestPlayer ();
 		}
 
-		if (target != null) transform.LookAt (-target.transform.position);
+		if (target != null) transform.LookAt (transform.position + (transform.position - target.transform.position));
 
 		// Escape moves prefer the clear back/side sensors. Movement is pushed along the forward
 		// axis after turning.
@@ -350,7 +351,7 @@ public class AIPlayer : NetworkBehaviour {
 	void Maneuver() {
 		if (target != null && turret.target != null) {
 			// Kinda cheater way to make wingman not stray too far from each other
-			if (primaryStrategy == "Wingman" && Vector3.Distance (wingMan.transform.position, transform.position) > 5) {
+			if (primaryStrategy == "Wingman" && wingMan != null && Vector3.Distance (wingMan.transform.position, transform.position) > 5) {
 				target = null;
 				strategy = "Wingman";
 			}
@@ -383,10 +384,9 @@ public class AIPlayer : NetworkBehaviour {
 			transform.LookAt (target.transform.position + (target.transform.forward*(target.GetComponent<Rigidbody> ().velocity.magnitude*0.2f)));
 			float checker = turret.fireRange;
 			if (turret.fireRange == 0) checker = turret.missileRange;
-			// Compares distances to the target's bare direction vectors, not to positions offset
-			// from the target. The branch picks between backing off or sidestepping and a plain
-			// approach.
-			if (Vector3.Distance(target.transform.forward, transform.position) < Vector3.Distance(-target.transform.forward, transform.position)) {
+			// In front of the target, the bot backs off or sidesteps; behind it, it simply
+			// approaches.
+			if (Vector3.Distance(target.transform.position + target.transform.forward, transform.position) < Vector3.Distance(target.transform.position - target.transform.forward, transform.position)) {
 				if (Vector3.Distance(target.transform.position, transform.position) < checker*1.2f) {
 					if (b) {
 						body.AddForce (-transform.forward * (speed * health.speedMod));
@@ -493,7 +493,7 @@ public class AIPlayer : NetworkBehaviour {
 			// every frame.
 			if ((turret.ammo > 0 || turret.ammo == -1) && (strategy != "FindGun" || turret.gunName != "Pistol")) {
 				target = null;
-				transform.LookAt (-transform.forward);
+				transform.LookAt (transform.position - transform.forward);
 				strategy = primaryStrategy;
 				if (strategy == "Random") {
 					RandomStrategy ();
@@ -747,7 +747,7 @@ public class AIPlayer : NetworkBehaviour {
 
 	/// <summary>
 	/// The obstacle flags are true when the path is clear. Forward checks 1 unit, the forward
-	/// diagonals 1, the sides 0.3, the back 0.5, and the near diagonals 0.3.
+	/// diagonals 1, the sides 0.3, the back 0.5, and the back diagonals 0.3.
 	/// </summary>
 	void CheckDirections() {
 		Ray ray = new Ray (transform.position, transform.forward);
@@ -762,10 +762,9 @@ public class AIPlayer : NetworkBehaviour {
 		r = !Physics.SphereCast(ray,0.1f,0.3f);
 		ray.direction = -transform.forward;
 		b = !Physics.SphereCast(ray,0.2f,0.5f);
-		// bl and br cast along the forward diagonals, not backward ones.
-		ray.direction = transform.forward - transform.right;
+		ray.direction = -transform.forward - transform.right;
 		bl = !Physics.SphereCast(ray,0.3f,0.3f);
-		ray.direction = transform.forward + transform.right;
+		ray.direction = -transform.forward + transform.right;
 		br = !Physics.SphereCast(ray,0.3f,0.3f);
 
 		// While barely moving, the side moves are blocked so that a stuck bot uses the diagonal
@@ -799,6 +798,7 @@ public class AIPlayer : NetworkBehaviour {
 		// These fields are reset before the switch so that no setting carries over from the
 		// previous gun. A gun not listed keeps these defaults and its last fireRate and fireRange.
 		turret.gunBurst = 1;
+		turret.gunDelay = 0.1f;
 		turret.missileRange = 0;
 		turret.missile = null;
 		turret.isParticle = false;
@@ -1195,7 +1195,7 @@ public class AIPlayer : NetworkBehaviour {
 		// bot turns and jumps half a unit to break loops.
 		if (strategy == "NoTarget" && directionChanger > 300) {
 			directionChanger = 0;
-			transform.LookAt (-transform.forward);
+			transform.LookAt (transform.position - transform.forward);
 			transform.position += transform.forward * 0.5f;
 		}
 	}
@@ -1314,10 +1314,11 @@ public class AIPlayer : NetworkBehaviour {
 
 	/// <summary>
 	/// Checks at most once per aggroCheck seconds. Between checks it returns null. Among valid
-	/// players and "Enemy" objects in range, the last one found wins, not the nearest.
+	/// players and "Enemy" objects in range, the nearest wins.
 	/// </summary>
 	public GameObject ClosestTarget() {
 		GameObject closest = null;
+		float dist = 100f;
 		if (nextCheck < Time.time) {
 			nextCheck = Time.time + aggroCheck;
 			if (gm.gamemode == "Drone Ball") {
@@ -1325,11 +1326,13 @@ public class AIPlayer : NetworkBehaviour {
 			} else {
 				foreach (Collider target in Physics.OverlapSphere(transform.position, turret.fireRange+turret.missileRange)) {
 					if (target.tag == "Player" && target.gameObject != gameObject) {
-						if (GetComponent<Health> ().teamColor == "Neutral" || target.GetComponent<Health> ().teamColor != GetComponent<Health> ().teamColor) {
+						if ((GetComponent<Health> ().teamColor == "Neutral" || target.GetComponent<Health> ().teamColor != GetComponent<Health> ().teamColor) && Vector3.Distance (target.transform.position, transform.position) < dist) {
 							closest = target.gameObject;
+							dist = Vector3.Distance (target.transform.position, transform.position);
 						}
-					} else if (target.tag == "Enemy") {
+					} else if (target.tag == "Enemy" && Vector3.Distance (target.transform.position, transform.position) < dist) {
 						closest = target.gameObject;
+						dist = Vector3.Distance (target.transform.position, transform.position);
 					}
 				}
 			}
@@ -1344,7 +1347,7 @@ public class AIPlayer : NetworkBehaviour {
 
 	/// <summary>
 	/// Returns every stat to zero and re-equips the start gun. The same derived formulas are
-	/// repeated inline here, except damageStat and fireRateStat, which keep their last values.
+	/// repeated inline here, and clients redraw with the reset stats.
 	/// </summary>
 	public void ResetStats() {
 		UnDraw ();
@@ -1360,8 +1363,11 @@ public class AIPlayer : NetworkBehaviour {
 			SetGun (gm.startGun, -1);
 		}
 		GetComponent<Health> ().maxHealth = 100 + 25 * hp;
+		GetComponent<Health> ().damageStat = 1.0f + 0.2f * dam;
+		GetComponent<Turret> ().fireRateStat = 1.0f - 0.2f * fr;
 		body.drag = 1.5f - 0.075f*spe;
 		speed = 2.5f +0.1f*acc;
+		RpcUpdateStats (hp, spe, acc, dam, fr);
 	}
 
 	/// <summary>

@@ -22,12 +22,11 @@ public class Penguin : NetworkBehaviour {
 				foreach (Transform spot in spots) {
 					GameObject go;
 					if (spot.GetSiblingIndex () % 2 == 0) {
-						// These are instantiated but never NetworkServer.Spawn'd here, so they
-						// exist only on the server.
 						go = (GameObject)Instantiate (pengRocket, spot.position, spot.rotation);
 					} else {
 						go = (GameObject)Instantiate (pengShotty, spot.position, spot.rotation);
 					}
+					NetworkServer.Spawn (go);
 					go.GetComponent<AIMovement> ().speed = 0f;
 					go.transform.SetParent (spot);
 					go.GetComponent<AIMovement> ().target = GetComponent<AIMovement> ().target;

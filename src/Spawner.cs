@@ -40,8 +40,7 @@ public class Spawner : NetworkBehaviour {
 		bool inRange = false;
 		if (!isMobileSpawner) {
 			foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player")) {
-				// This uses a fixed 10 units and does not read activationRange.
-				if (Vector3.Distance(player.transform.position, transform.position) < 10) {
+				if (Vector3.Distance(player.transform.position, transform.position) < activationRange) {
 					inRange = true;
 					break;
 				}

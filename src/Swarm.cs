@@ -59,18 +59,16 @@ public class Swarm : NetworkBehaviour
 						{
 							newPlayer.GetComponent<AIMovement>().target = players[index];
 							newPlayer.GetComponent<Turret>().target = players[index];
-                            // The modifiers grow with wave. At wave 20, armorMod drops by 0.2 and
-                            // damageMod rises by 0.4.
-                            newPlayer.GetComponent<Health>().armorMod -= ((float)wave) * 0.01f;
-                            newPlayer.GetComponent<Health>().damageMod += ((float) wave) * 0.02f;
-                            if(wave <= 50)
-                                newPlayer.GetComponent<Health>().speedMod += ((float)wave) * 0.025f;
-							// The index advances only after a spawn gets a target, so with no
-							// players present the same enemy is retried.
-							enemyIndex++;
 						}
 					}
-				
+				// The modifiers grow with wave. At wave 20, armorMod drops by 0.2 and
+				// damageMod rises by 0.4.
+				newPlayer.GetComponent<Health>().armorMod -= ((float)wave) * 0.01f;
+				newPlayer.GetComponent<Health>().damageMod += ((float) wave) * 0.02f;
+				if(wave <= 50)
+					newPlayer.GetComponent<Health>().speedMod += ((float)wave) * 0.025f;
+				// The index advances with each spawn, with or without a player to target.
+				enemyIndex++;
 			}
 
 			StartCoroutine(Spawn());
@@ -83,9 +81,8 @@ public class Swarm : NetworkBehaviour
                 // Worked example: wave 13 gives 5 + (int)(13 / 1.3) = 5 + 10 = 15 enemies on the
                 // field at once. Growth stops after wave 50.
                 maxEnemies = 5 + (int)((float)wave / 1.3f);
-                // The drop grows each wave, so the total shrinks quickly. Nothing here keeps
-                // spawnSpeed above zero.
-                spawnSpeed -= ((float)wave * 0.01f);
+                // The drop grows each wave, so the total shrinks quickly; it stops at 0.1 s.
+                spawnSpeed = Mathf.Clamp(spawnSpeed - ((float)wave * 0.01f), 0.1f, spawnSpeed);
             }
 			
 			if (wave % 10 == 0)

@@ -29,6 +29,10 @@ public class BotRules : GameTest {
 		mine.GetDamaged(10, bot.gameObject);
 		h.GetDamaged(10, drone);
 		Assert.Equal(new[] { 6, 15f }, Round(before[0] - mine.health, before[1] - h.health));
+		// Back from a death, its points are gone, damage and fire rate too.
+		h.GetDamaged(1000, drone);
+		Do("wait 3.1");
+		Assert.Equal(new[] { 100, 1.5f, 1, 1 }, Round(h.maxHealth, bot.body.drag, h.damageStat, bot.turret.fireRateStat));
 		NoErrors();
 		// It starts the match at the rules' full health.
 		Assert.Equal(150, start);
@@ -75,6 +79,42 @@ public class BotRules : GameTest {
 		bot.primaryStrategy = bot.strategy = "Wingman";
 		Do("wait 0.02");
 		Assert.Equal("Survive", bot.primaryStrategy);
+		NoErrors();
+	}
+
+	[Fact]
+	public void AFleeingBotTurnsFromItsTargetAndNoTargetOrWingmanBreaksIt() {
+		GameObject drone = Host(3, "set MainMenu.numOfBots # of Bots : 0", "set MainMenu.numOfBots # of Bots : 1", "GameManager.JoinTeam Blue", "GameManager.StartGame");
+		AIPlayer bot = Find<AIPlayer>();
+		// A capture bot low on health flees, with nothing targeted too.
+		bot.target = null;
+		bot.health.health = 14;
+		Do("wait 0.02");
+		drone.transform.position = bot.transform.position + Vector3.forward * 2;
+		bot.target = drone;
+		Do("wait 0.02");
+		Assert.True(Vector3.Dot(bot.transform.forward, Vector3.forward) < -0.99f);
+
+		// A wingman bot whose partner is gone keeps maneuvering.
+		bot.health.health = 100;
+		bot.strategy = "Maneuver";
+		bot.primaryStrategy = "Wingman";
+		bot.turret.target = drone;
+		Do("wait 0.1");
+		NoErrors();
+	}
+
+	[Fact]
+	public void AnEnemyLeashedHomeAggroesAgain() {
+		GameObject drone = Host(1, "set MainMenu.numOfBots # of Bots : 0", "GameManager.StartGame");
+		AIMovement gunner = Spawn<AIMovement>("Prefabs/Enemies/Gunner", drone.transform.position + Vector3.right * 2);
+		gunner.stayByHome = true;
+		Do("wait 5.1");
+		Assert.Same(drone, gunner.target);
+		// Past the leash it drops the drone and walks home by it.
+		gunner.transform.position = gunner.home + (drone.transform.position - gunner.home).normalized * 5;
+		Do("wait 6");
+		Assert.Same(drone, gunner.target);
 		NoErrors();
 	}
 

@@ -207,6 +207,14 @@ public class ModeRules : GameTest {
 		Assert.Equal(1.89, swarm.spawnSpeed, 4);
 		Assert.Equal(queue + 1, swarm.enemyQueue.Count);
 		Assert.NotEqual(swarm.enemies.Last(), swarm.enemyQueue.Last());
+
+		// The pace stops at 0.1 s, which wave 19 reaches.
+		swarm.wave = 19;
+		swarm.spawnSpeed = 0.1f;
+		swarm.enemyIndex = swarm.enemyQueue.Count;
+		Do("wait 2");
+		Assert.True(swarm.wave >= 20);
+		Assert.Equal(0.1, swarm.spawnSpeed, 4);
 		NoErrors();
 	}
 
