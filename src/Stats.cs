@@ -203,7 +203,7 @@ public class Stats : NetworkBehaviour {
 		GameObject.FindGameObjectWithTag ("GameManager").GetComponent<GameManager> ().Win (gameObject);
 	}
 
-	// The wingman is hired and named through the player's own drone, the object its client may send commands from
+	// The wingman is hired and named from the player's own drone, which its client may command
 	[Command]
 	public void CmdActivateWingman() {
 		GameObject.FindGameObjectWithTag ("GameManager").GetComponent<GameManager> ().ActivateWingman (gameObject);

@@ -82,7 +82,7 @@ public class Swarm : NetworkBehaviour
                 // field at once. Growth stops after wave 50.
                 maxEnemies = 5 + (int)((float)wave / 1.3f);
                 // The drop grows each wave, so the total shrinks quickly; it stops at 0.1 s.
-                spawnSpeed = Mathf.Clamp(spawnSpeed - ((float)wave * 0.01f), 0.1f, spawnSpeed);
+                spawnSpeed = Mathf.Max(spawnSpeed - ((float)wave * 0.01f), 0.1f);
             }
 			
 			if (wave % 10 == 0)

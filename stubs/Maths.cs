@@ -130,6 +130,7 @@ namespace UnityEngine {
 
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
+		public static float Max(float a, float b) { return Math.Max(a, b); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int i) { return Math.Abs(i); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
